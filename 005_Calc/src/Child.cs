@@ -379,7 +379,7 @@ namespace Calc
 			// saveFileDialog
 			// 
 			this.saveFileDialog.Filter = "Rich Text Format (*.rtf)|*.rtf|Text Files (*.txt)|*.txt";
-			this.saveFileDialog.InitialDirectory = "..\\expressions";
+			this.saveFileDialog.InitialDirectory = "../expressions";
 			this.saveFileDialog.RestoreDirectory = true;
 			// 
 			// expressions
@@ -678,10 +678,10 @@ namespace Calc
 			string result = "";
 
 			double db;
-			Fraction fr;
+			Pelvavio.Mathematics.Fraction fr;
 			try
 			{
-				fr = Fraction.Parse(r);
+				fr = Pelvavio.Mathematics.Fraction.Parse(r);
 				db = (double) fr;
 				result = result + Strings.Get("result.fraction") + " : " + fr + "\n";
 				result = result + Strings.Get("result.decimal") + " : " + Real.ToString(db) + "\n\n";
@@ -887,7 +887,7 @@ namespace Calc
 			string parameters = "";
 			string item = node.Text;
 
-			if (tree == Subtree.Functions)
+			if (tree == Subtree.Function)
 				parameters = ConstructParametersSufix(item);
 			// The text is placed on the clipboard and pasted, so it replaces the current selection
 			// just like a user paste. This overwrites whatever the clipboard held before.

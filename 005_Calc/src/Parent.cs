@@ -310,7 +310,7 @@ namespace Calc
 			// 
 			this.openFileDialog.Filter = "Rich Text Format (*.rtf)|*.rtf|Text Files (*.txt)|*.txt|All Files (*.*)|*.*";
 			this.openFileDialog.FilterIndex = 3;
-			this.openFileDialog.InitialDirectory = "..\\expressions";
+			this.openFileDialog.InitialDirectory = "../expressions";
 			this.openFileDialog.RestoreDirectory = true;
 			this.openFileDialog.Title = "Open";
 			// 
@@ -537,7 +537,7 @@ namespace Calc
 			String currentDate = DateTime.Now.ToString("yyyy-MM-dd");
 			// One log file per day, relative to the working directory. The history folder has to
 			// exist for the listener to write.
-			String fileName = "..\\history\\log " + currentDate + ".txt";
+			String fileName = "../history/log " + currentDate + ".txt";
 			Trace.Listeners.Add(new TextWriterTraceListener(fileName));
 			Trace.AutoFlush = true;
 
@@ -718,7 +718,7 @@ namespace Calc
 
 		public void UpdateStatusSuccess(StatusBarSemaphoreEnum status)
 		{
-			if( status == StatusBarSemaphoreEnum.STATUS_OK ) 
+			if( status == StatusBarSemaphoreEnum.Green ) 
 			{
 				StatusBarSemaphore.StatusBarOk( this.statusBar1, statusBarPanel1.Width );
 			}
@@ -1845,7 +1845,7 @@ namespace Calc
 		{
 			TreeNode newVariable = node.Nodes.Add( key );
 			newVariable.Tag = hint;
-			XmlParser.SetIcon( newVariable, ImageListIcons.VariableIcon );
+			XmlParser.SetIcon( newVariable, ImageListIcons.Leaf );
 			node.Expand();
 			XmlItem.Create( GetXmlPath(node), GetXmlFolder(node), key, value, hint, null );
 			IDictionary myVariables = ToolBox.Instance.Variables;
@@ -1858,7 +1858,7 @@ namespace Calc
 		{
 			TreeNode newFunction = node.Nodes.Add( key );
 			newFunction.Tag = hint;
-			XmlParser.SetIcon( newFunction, ImageListIcons.FunctionIcon );
+			XmlParser.SetIcon( newFunction, ImageListIcons.UDF );
 			node.Expand();
 			XmlItem.Create( GetXmlPath(node), GetXmlFolder(node), key, value, hint, definition );
 			Functions functions = ToolBox.Instance.Functions;
