@@ -253,6 +253,11 @@ namespace Calc
 					openFile.Seek(0, SeekOrigin.Begin);
 					// RTF is tried first. An ArgumentException means the content is not RTF, so
 					// the stream is rewound and loaded as plain text, and isRTF is left as it was.
+					// Mono loads any text as RTF without that exception, so the header is
+					// checked here.
+					if (openFile.ReadByte() != '{')
+						throw new ArgumentException();
+					openFile.Seek(0, SeekOrigin.Begin);
 					expressions.LoadFile(openFile, RichTextBoxStreamType.RichText);
 					isRTF = true;
 				} 
@@ -530,6 +535,10 @@ namespace Calc
 			// 
 			// Child
 			// 
+			// The size comes from parent.Options.ChildSize, which the last document wrote back
+			// already scaled; scaling it again widened every new document where the default
+			// font is wider than 5x13.
+			this.AutoScale = false;
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.ClientSize = new System.Drawing.Size(424, 382);
 			this.Controls.Add(this.tabControl);

@@ -1,0 +1,444 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using NUnit.Framework;
+using Pelvavio.Mathematics;
+
+namespace Calc
+{
+	/// <summary>
+	/// The jobs of the main window, through Parent and Child as the program joins them, on one
+	/// Parent shown under the test display.
+	/// </summary>
+	[TestFixture]
+	public class FormsTests
+	{
+		private Parent parent;
+		private Child child;
+		private string[] startTitles;
+
+		private ArrayList unexpected = new ArrayList();
+
+		[OneTimeSetUp]
+		public void Start()
+		{
+			// As Main does, errors in event handlers go to a handler rather than to Mono's dialog.
+			Application.ThreadException += delegate(object sender, System.Threading.ThreadExceptionEventArgs t) { unexpected.Add(t.Exception); };
+			parent = new Parent();
+			parent.Show();
+			Application.DoEvents();
+			startTitles = Titles();
+		}
+
+		[OneTimeTearDown]
+		public void Stop()
+		{
+			parent.Dispose();
+		}
+
+		[TearDown]
+		public void NoUnexpectedError()
+		{
+			Application.DoEvents();
+			Exception[] errors = (Exception[]) unexpected.ToArray(typeof(Exception));
+			unexpected.Clear();
+			Assert.IsEmpty(errors, errors.Length > 0 ? errors[0].ToString() : "");
+		}
+
+		/// <summary>
+		/// Every test starts on one new, empty document.
+		/// </summary>
+		[SetUp]
+		public void NewDocument()
+		{
+			TestLayout.Answering(DialogResult.No, delegate { parent.menuCloseAll_Click(null, EventArgs.Empty); });
+			parent.menuNew_Click(null, EventArgs.Empty);
+			Application.DoEvents();
+			child = (Child) parent.ActiveMdiChild;
+		}
+
+		private string[] Titles()
+		{
+			string[] titles = new string[parent.MdiChildren.Length];
+			for (int i = 0; i < titles.Length; i++)
+				titles[i] = parent.MdiChildren[i].Text;
+			return titles;
+		}
+
+		private MyRichTextBox Expressions(Child c)
+		{
+			return TestLayout.Field<MyRichTextBox>(c, "expressions");
+		}
+
+		private void Type(string text, int caret)
+		{
+			MyRichTextBox box = Expressions(child);
+			box.Text = text;
+			box.Select(caret, 0);
+		}
+
+		/// <summary>
+		/// Evaluates through the menu, answering No to the licence question that follows.
+		/// </summary>
+		private string Evaluate(bool explain)
+		{
+			TestLayout.Answering(DialogResult.No, delegate
+			{
+				if (explain)
+					parent.menuExplain_Click(null, EventArgs.Empty);
+				else
+					parent.menuEvaluate_Click(null, EventArgs.Empty);
+			});
+			return TestLayout.Field<RichTextBox>(child, "results").Text;
+		}
+
+		private string WriteFile(string name, string content)
+		{
+			string file = Path.GetFullPath(Path.Combine("../expressions", name));
+			File.WriteAllText(file, content);
+			return file;
+		}
+
+		#region Start, documents and windows
+		[Test]
+		public void StartShowsMenusBuilderAndOneUntitledDocument()
+		{
+			Assert.AreEqual(new string[] { "Untitled1" }, startTitles);
+			Assert.AreEqual(Parent.ProgramName, parent.Text);
+			Assert.AreEqual(6, parent.Menu.MenuItems.Count);
+			TreeView builder = TestLayout.Field<TreeView>(parent, "builder");
+			TreeNode root = builder.Nodes[0];
+			Assert.AreEqual(new string[] { "Functions", "Variables", "Operators" }, new string[] { root.Nodes[0].Text, root.Nodes[1].Text, root.Nodes[2].Text });
+		}
+
+		[Test]
+		public void NewDocumentsAreNumbered()
+		{
+			int count = parent.MdiChildren.Length;
+			parent.menuNew_Click(null, EventArgs.Empty);
+			Assert.AreEqual(count + 1, parent.MdiChildren.Length);
+			Assert.AreNotEqual(child.Text, parent.ActiveMdiChild.Text);
+			// A new document takes the size of the last one used.
+			Assert.AreEqual(child.Size, parent.ActiveMdiChild.Size);
+			StringAssert.StartsWith("Untitled", parent.ActiveMdiChild.Text);
+		}
+
+		[Test]
+		public void OpenReadsTextAndRtfFilesAndRefusesAMissingOne()
+		{
+			string text = WriteFile("plain.txt", "1 + 2");
+			string rtf = WriteFile("rich.rtf", @"{\rtf1\ansi 3 * 4\par}");
+			child.OpenFile(text);
+			Assert.AreEqual("1 + 2", Expressions(child).Text);
+			Assert.AreEqual(text, child.Text);
+			Assert.IsTrue((bool) TestLayout.Call(parent, "ChildAlreadyOpen", text));
+
+			Child rich = new Child(parent);
+			rich.OpenFile(rtf);
+			rich.Show();
+			StringAssert.StartsWith("3 * 4", Expressions(rich).Text);
+			Assert.AreEqual(rtf, rich.Text);
+
+			Child missing = new Child(parent);
+			Assert.Throws<FileNotFoundException>(delegate { missing.OpenFile(text + ".gone"); });
+			Assert.IsNull(missing.FileName);
+			missing.Dispose();
+		}
+
+		[Test]
+		public void SaveWritesBackAndClearsTheDirtyMarker()
+		{
+			string first = WriteFile("first.txt", "1");
+			string second = WriteFile("second.txt", "2");
+			child.OpenFile(first);
+			Child other = new Child(parent);
+			other.OpenFile(second);
+			other.Show();
+			child.Activate();
+
+			Expressions(child).AppendText(" + 1");
+			Assert.AreEqual(first + "*", child.Text);
+			parent.menuSave_Click(null, EventArgs.Empty);
+			Assert.AreEqual(first, child.Text);
+			Assert.AreEqual("1 + 1", File.ReadAllText(first));
+
+			Expressions(child).AppendText(" + 1");
+			Expressions(other).AppendText(" * 2");
+			parent.menuSaveAll_Click(null, EventArgs.Empty);
+			Assert.AreEqual("1 + 1 + 1", File.ReadAllText(first));
+			Assert.AreEqual("2 * 2", File.ReadAllText(second));
+			Assert.AreEqual(second, other.Text);
+		}
+
+		[Test]
+		public void ClosingAChangedDocumentAsks()
+		{
+			Expressions(child).AppendText("1");
+			TestLayout.Answering(DialogResult.Cancel, delegate { parent.menuClose_Click(null, EventArgs.Empty); });
+			Assert.AreEqual(1, parent.MdiChildren.Length);
+			TestLayout.Answering(DialogResult.No, delegate { parent.menuClose_Click(null, EventArgs.Empty); });
+			Assert.AreEqual(0, parent.MdiChildren.Length);
+			// With no document the smaller menu shows.
+			Assert.AreEqual(2, parent.Menu.MenuItems.Count);
+		}
+
+		[Test]
+		public void HideShowAndTheHotkeyBringTheWindowBack()
+		{
+			parent.menuHide_Click(null, EventArgs.Empty);
+			Assert.IsFalse(parent.Visible);
+			TestLayout.Call(parent, "Show_Click", null, EventArgs.Empty);
+			Assert.IsTrue(parent.Visible);
+			TestLayout.Call(parent, "Hide_Click", null, EventArgs.Empty);
+			Assert.IsFalse(parent.Visible);
+			TestLayout.Call(parent, "WndProc", Message.Create(parent.Handle, 0x0312, IntPtr.Zero, IntPtr.Zero));
+			Assert.IsTrue(parent.Visible);
+		}
+
+		[Test]
+		public void WindowMenuArrangesTheDocuments()
+		{
+			parent.menuNew_Click(null, EventArgs.Empty);
+			parent.menuTileVertical_Click(null, EventArgs.Empty);
+			Form[] c = parent.MdiChildren;
+			Assert.AreEqual(c[0].Top, c[1].Top);
+			Assert.AreNotEqual(c[0].Left, c[1].Left);
+			parent.menuTileHorizontal_Click(null, EventArgs.Empty);
+			Assert.AreEqual(c[0].Left, c[1].Left);
+			Assert.AreNotEqual(c[0].Top, c[1].Top);
+		}
+		#endregion
+
+		#region Editing and the status bar
+		[Test]
+		public void EditCommandsWorkOnTheExpressions()
+		{
+			Type("12+3", 4);
+			child.SetExpressionsFocus();
+			Application.DoEvents();
+			parent.menuSelectAll_Click(null, EventArgs.Empty);
+			Assert.AreEqual("12+3", Expressions(child).SelectedText);
+			parent.menuCut_Click(null, EventArgs.Empty);
+			Assert.AreEqual("", Expressions(child).Text);
+			parent.menuPaste_Click(null, EventArgs.Empty);
+			parent.menuPaste_Click(null, EventArgs.Empty);
+			// Mono's paste adds a line break at the end.
+			Assert.AreEqual("12+312+3", Expressions(child).Text.TrimEnd('\n'));
+		}
+
+		[Test]
+		public void StatusBarShowsTheCaretOrTheSelectionAndInsertMode()
+		{
+			Type("12\n34", 4);
+			Assert.AreEqual("Line 2, Column 2, Index 4", child.StatusBarPosition);
+			Expressions(child).Select(0, 2);
+			// Windows raises SelectionChanged for a selection made in code; Mono only for one
+			// made by the user.
+			TestLayout.Call(Expressions(child), "OnSelectionChanged", EventArgs.Empty);
+			Assert.AreEqual("Start 0, End 2, Length 2", child.StatusBarPosition);
+			TestLayout.Call(Expressions(child), "OnKeyDown", new KeyEventArgs(Keys.Insert));
+			Assert.AreEqual("OVR", child.StatusBarInsert);
+			TestLayout.Call(Expressions(child), "OnKeyDown", new KeyEventArgs(Keys.Insert));
+			Assert.AreEqual("INS", child.StatusBarInsert);
+		}
+
+		[Test]
+		public void ForegroundColourAppliesToTheSelection()
+		{
+			Type("1 + 2", 0);
+			Expressions(child).Select(0, 1);
+			child.SelectionColor = Color.Red;
+			Expressions(child).Select(0, 1);
+			Assert.AreEqual(Color.Red.ToArgb(), Expressions(child).SelectionColor.ToArgb());
+		}
+		#endregion
+
+		#region Evaluate, explain, select
+		[Test]
+		public void EvaluateShowsResultsTokensAndGreenLight()
+		{
+			StringWriter log = new StringWriter();
+			TextWriterTraceListener listener = new TextWriterTraceListener(log);
+			Trace.Listeners.Add(listener);
+			try
+			{
+				Type("7\n\n1/2 + 1/3", 12);
+				string results = Evaluate(false);
+				StringAssert.Contains("Fraction : 5/6\nDecimal : 0.833333333333333", results);
+				Assert.AreEqual(StatusBarSemaphoreEnum.Green, child.StatusBarSuccess);
+				ListView tokens = TestLayout.Field<ListView>(child, "tokens");
+				Assert.AreEqual(3, tokens.Items.Count);
+				// Positions point into the whole text.
+				Assert.AreEqual(new string[] { "Fraction", "3", "3", "1/2" }, Row(tokens.Items[0]));
+				StringAssert.Contains("1/2+1/3", log.ToString());
+			}
+			finally
+			{
+				Trace.Listeners.Remove(listener);
+			}
+
+			Type("-1", 2);
+			StringAssert.Contains("Hexadecimal : FFFFFFFF\nOctal : 37777777777\nBinary : " + new string('1', 32), Evaluate(false));
+			parent.Options.NumberSize = NumberSize.Bits_8;
+			try
+			{
+				StringAssert.Contains("Hexadecimal : FF\n", Evaluate(false));
+			}
+			finally
+			{
+				parent.Options.NumberSize = NumberSize.Bits_32;
+			}
+		}
+
+		private static string[] Row(ListViewItem item)
+		{
+			string[] row = new string[item.SubItems.Count];
+			for (int i = 0; i < row.Length; i++)
+				row[i] = item.SubItems[i].Text;
+			return row;
+		}
+
+		[Test]
+		public void EvaluateListsErrorsWithLineAndColumnAndEnterSelectsThem()
+		{
+			Type("1\n\n2 $ 3", 5);
+			Assert.AreEqual("", Evaluate(false));
+			Assert.AreEqual(StatusBarSemaphoreEnum.Red, child.StatusBarSuccess);
+			ListView errors = TestLayout.Field<ListView>(child, "errors");
+			Assert.AreEqual(new string[] { Strings.Get("error.invalid.token"), "3", "3", "5", "1" }, Row(errors.Items[0]));
+			TestLayout.Call(child, "errors_KeyDown", errors, new KeyEventArgs(Keys.Enter));
+			Assert.AreEqual(5, Expressions(child).SelectionStart);
+			Assert.AreEqual("$", Expressions(child).SelectedText);
+
+			TestLayout.Field<TabControl>(child, "tabControl").SelectedIndex = 1;
+			ListView tokens = TestLayout.Field<ListView>(child, "tokens");
+			tokens.Items[1].Selected = true;
+			TestLayout.Call(child, "tokens_KeyDown", tokens, new KeyEventArgs(Keys.Enter));
+			Assert.AreEqual("3", Expressions(child).SelectedText);
+		}
+
+		[Test]
+		public void ExplainShowsEveryStep()
+		{
+			Type("2 + 3 * 4", 0);
+			Assert.AreEqual("2 + 3 * 4\n2 + 12\n14\n", Evaluate(true));
+		}
+
+		[Test]
+		public void SelectPicksTheExpressionAtTheCaret()
+		{
+			Type("1+1\n\n2+2\n\n3+3", 6);
+			parent.menuSelect_Click(null, EventArgs.Empty);
+			Assert.AreEqual("2+2", Expressions(child).SelectedText);
+		}
+		#endregion
+
+		#region Builder
+		private TreeNode BuilderNode(params string[] path)
+		{
+			TreeNode node = TestLayout.Field<TreeView>(parent, "builder").Nodes[0];
+			foreach (string name in path)
+				foreach (TreeNode n in node.Nodes)
+					if (n.Text == name)
+					{
+						node = n;
+						break;
+					}
+			return node;
+		}
+
+		[Test]
+		public void BuilderInsertsItemsWithTheirPlaceholders()
+		{
+			TreeView builder = TestLayout.Field<TreeView>(parent, "builder");
+			foreach (TreeNode node in new TreeNode[] { BuilderNode("Functions", "Exponential", "pow"), BuilderNode("Functions", "Other", "sum"), BuilderNode("Variables", "Constants", "pi") })
+			{
+				builder.SelectedNode = node;
+				TestLayout.Call(parent, "InsertToken");
+				Expressions(child).AppendText(" ");
+			}
+			Assert.AreEqual("pow( ?, ? ) sum(...) pi ", Expressions(child).Text);
+		}
+
+		[Test]
+		public void BuilderAddsRenamesAndDeletesAVariable()
+		{
+			TreeNode constants = BuilderNode("Variables", "Constants");
+			TestLayout.Call(parent, "AddNewVariable", constants, "g", "9.81", "gravity");
+			Assert.AreEqual("9.81", ToolBox.Instance.Variables["g"]);
+			TreeNode node = constants.Nodes[constants.Nodes.Count - 1];
+			TestLayout.Call(parent, "builder_AfterLabelEdit", null, new NodeLabelEditEventArgs(node, "grav"));
+			node.Text = "grav";
+			Assert.AreEqual("9.81", ToolBox.Instance.Variables["grav"]);
+			Assert.AreEqual("9.81", new XmlParser(Paths.Variables).Values["grav"]);
+
+			TestLayout.Field<TreeView>(parent, "builder").SelectedNode = node;
+			TestLayout.Call(parent, "Delete_Click", null, EventArgs.Empty);
+			Assert.IsNull(ToolBox.Instance.Variables["grav"]);
+			Assert.IsFalse(new XmlParser(Paths.Variables).Values.Contains("grav"));
+		}
+
+		[TestCase("1x", "2", null)]
+		[TestCase("pi", "2", null)]
+		[TestCase("y", "two", null)]
+		[TestCase("y", "1/3", "1/3")]
+		[TestCase("y", "#hFF", "#hFF")]
+		[TestCase("y", " 2.50 ", "2.5")]
+		public void ItemDialogChecksNameAndValue(string name, string value, string accepted)
+		{
+			Item item = new Item(Subtree.Variable, "Add variable");
+			TestLayout.Field<TextBox>(item, "tb_key").Text = name;
+			TestLayout.Field<TextBox>(item, "tb_value").Text = value;
+			TestLayout.Call(item, "pb_ok_Click", null, EventArgs.Empty);
+			Assert.AreEqual(accepted, item.Value);
+			item.Dispose();
+		}
+		#endregion
+
+		#region Options and About
+		[Test]
+		public void OptionsOkAppliesAndCancelRestores()
+		{
+			int height = parent.Options.BuilderWidth;
+			TestLayout.Answering(delegate(Form f)
+			{
+				PropertyGrid grid = (PropertyGrid) f.Controls[2];
+				((UserOptions) grid.SelectedObject).ExpressionsBackColor = Color.Yellow;
+				f.DialogResult = DialogResult.OK;
+			}, delegate { parent.menuOptions_Click(null, EventArgs.Empty); });
+			Assert.AreEqual(Color.Yellow, Expressions(child).BackColor);
+
+			TestLayout.Answering(delegate(Form f)
+			{
+				PropertyGrid grid = (PropertyGrid) f.Controls[2];
+				((UserOptions) grid.SelectedObject).ExpressionsBackColor = Color.Red;
+				f.DialogResult = DialogResult.Cancel;
+			}, delegate { parent.menuOptions_Click(null, EventArgs.Empty); });
+			Assert.AreEqual(Color.Yellow, parent.Options.ExpressionsBackColor);
+
+			parent.menuSaveOptions_Click(null, EventArgs.Empty);
+			UserOptions saved = (UserOptions) OptionsUtil.Load(Paths.Options, typeof(UserOptions));
+			Assert.AreEqual(Color.Yellow, saved.ExpressionsBackColor);
+			Assert.AreEqual(parent.Options.ExpressionsFont.Name, saved.ExpressionsFont.Name);
+		}
+
+		[Test]
+		public void AboutShowsTheUnregisteredState()
+		{
+			string license = null;
+			bool buy = false;
+			TestLayout.Answering(delegate(Form f)
+			{
+				license = TestLayout.Field<Label>(f, "lb_license").Text;
+				buy = TestLayout.Field<Button>(f, "pb_buy").Visible;
+				f.DialogResult = DialogResult.OK;
+			}, delegate { parent.menuAbout_Click(null, EventArgs.Empty); });
+			Assert.AreEqual(Strings.Get("about.label3"), license);
+			Assert.IsTrue(buy);
+		}
+		#endregion
+	}
+}
