@@ -131,7 +131,11 @@ namespace Calc
 		{
 			string text = WriteFile("plain.txt", "1 + 2");
 			string rtf = WriteFile("rich.rtf", @"{\rtf1\ansi 3 * 4\par}");
+			// As File > Open does it, here with no other document open.
+			child.Close();
+			child = new Child(parent);
 			child.OpenFile(text);
+			child.Show();
 			Assert.AreEqual("1 + 2", Expressions(child).Text);
 			Assert.AreEqual(text, child.Text);
 			Assert.IsTrue((bool) TestLayout.Call(parent, "ChildAlreadyOpen", text));

@@ -112,6 +112,12 @@ namespace Calc
 		private void RefreshFont()
 		{
 			Child child = (Child)ActiveMdiChild;
+			// A document loading its file before it is shown, with no other open, is not
+			// active yet.
+			if (child == null)
+			{
+				return;
+			}
 
 			bool heightConsistent = child.HeightConsistent;
 			bool fontConsistent = child.FontConsistent;
