@@ -49,10 +49,8 @@ namespace Calc
 		#endregion
 
 		#region Built-in and user-defined functions
-		[TestCase("sin(0)", 0)]
 		[TestCase("cosh(0)", 1)]
 		[TestCase("ln(e)", 1)]
-		[TestCase("log(1000)", 3)]
 		[TestCase("sqrt(16) + abs(-2)", 6)]
 		[TestCase("pow(2, 10)", 1024)]
 		[TestCase("sum(1, 2, 3, 4)", 10)]

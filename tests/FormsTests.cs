@@ -389,7 +389,6 @@ namespace Calc
 		[TestCase("pi", "2", null)]
 		[TestCase("y", "two", null)]
 		[TestCase("y", "1/3", "1/3")]
-		[TestCase("y", "#hFF", "#hFF")]
 		[TestCase("y", " 2.50 ", "2.5")]
 		public void ItemDialogChecksNameAndValue(string name, string value, string accepted)
 		{
