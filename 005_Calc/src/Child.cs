@@ -535,9 +535,8 @@ namespace Calc
 			// 
 			// Child
 			// 
-			// The size comes from parent.Options.ChildSize, which the last document wrote back
-			// already scaled; scaling it again widened every new document where the default
-			// font is wider than 5x13.
+			// The size comes from parent.Options.ChildSize, already scaled by the last document;
+			// scaling again made every new document wider where the font is wider than 5x13.
 			this.AutoScale = false;
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.ClientSize = new System.Drawing.Size(424, 382);
