@@ -1,7 +1,5 @@
 using System;
-using System.Collections;
 using System.ComponentModel;
-using System.IO;
 using NUnit.Framework;
 using Pelvavio.Mathematics;
 

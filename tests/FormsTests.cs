@@ -405,7 +405,6 @@ namespace Calc
 		[Test]
 		public void OptionsOkAppliesAndCancelRestores()
 		{
-			int height = parent.Options.BuilderWidth;
 			TestLayout.Answering(delegate(Form f)
 			{
 				PropertyGrid grid = (PropertyGrid) f.Controls[2];
