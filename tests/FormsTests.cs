@@ -368,6 +368,18 @@ namespace Calc
 		}
 
 		[Test]
+		public void DraggingAnItemIntoTheDocumentInsertsIt()
+		{
+			// The data and the effect that builder_ItemDrag hands to DoDragDrop.
+			DataObject data = new DataObject(new object[] { BuilderNode("Variables", "Constants", "pi"), Subtree.Variable });
+			DragEventArgs e = new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.None);
+			TestLayout.Call(Expressions(child), "OnDragEnter", e);
+			Assert.AreEqual(DragDropEffects.Copy, e.Effect & e.AllowedEffect, "the drop would be refused");
+			TestLayout.Call(Expressions(child), "OnDragDrop", e);
+			Assert.AreEqual("pi", Expressions(child).Text);
+		}
+
+		[Test]
 		public void BuilderAddsRenamesAndDeletesAVariable()
 		{
 			TreeNode constants = BuilderNode("Variables", "Constants");
@@ -405,13 +417,24 @@ namespace Calc
 		[Test]
 		public void OptionsOkAppliesAndCancelRestores()
 		{
+			int builderWidth = parent.Options.BuilderWidth + 50;
+			int expressionsHeight = parent.Options.ExpressionsHeight - 20;
 			TestLayout.Answering(delegate(Form f)
 			{
-				PropertyGrid grid = (PropertyGrid) f.Controls[2];
-				((UserOptions) grid.SelectedObject).ExpressionsBackColor = Color.Yellow;
+				UserOptions options = (UserOptions) ((PropertyGrid) f.Controls[2]).SelectedObject;
+				options.ExpressionsBackColor = Color.Yellow;
+				// New sizes of the window and the document, with a new builder width and
+				// expressions height.
+				options.Size = options.Size + new Size(40, 30);
+				options.BuilderWidth = builderWidth;
+				options.ChildSize = options.ChildSize + new Size(30, 20);
+				options.ExpressionsHeight = expressionsHeight;
 				f.DialogResult = DialogResult.OK;
 			}, delegate { parent.menuOptions_Click(null, EventArgs.Empty); });
 			Assert.AreEqual(Color.Yellow, Expressions(child).BackColor);
+			TreeView builder = TestLayout.Field<TreeView>(parent, "builder");
+			Assert.AreEqual(new int[] { builderWidth, builderWidth }, new int[] { builder.Width, parent.Options.BuilderWidth });
+			Assert.AreEqual(new int[] { expressionsHeight, expressionsHeight }, new int[] { Expressions(child).Height, parent.Options.ExpressionsHeight });
 
 			TestLayout.Answering(delegate(Form f)
 			{

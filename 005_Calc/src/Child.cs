@@ -78,7 +78,8 @@ namespace Calc
 
 		private void expressions_DragEnter(object sender, DragEventArgs e)
 		{
-			e.Effect = DragDropEffects.Move;
+			// The builder's drag offers Copy only.
+			e.Effect = DragDropEffects.Copy;
 		}
 
 		private void expressions_DragDrop(object sender, DragEventArgs e)

@@ -610,10 +610,13 @@ namespace Calc
 
 		private void ApplyUserOptions()
 		{
+			// Read first: resizing writes the current builder width and expressions height.
+			int builderWidth = Options.BuilderWidth;
+			int expressionsHeight = Options.ExpressionsHeight;
 			StartPosition = FormStartPosition.Manual;
 			Location = Options.Location;
 			Size = Options.Size;
-			builder.Width = Options.BuilderWidth;
+			builder.Width = builderWidth;
 			SetHotkey();
 
 			Child child;
@@ -624,7 +627,7 @@ namespace Calc
 				child.ResultsBackColor( Options.ResultsBackColor );
 				child.ResultsFont( Options.ResultsFont );
 				child.SetWindowSize( Options.ChildSize );
-				child.ExpressionsHeight = Options.ExpressionsHeight;
+				child.ExpressionsHeight = expressionsHeight;
 			}
 		}
 
