@@ -250,13 +250,37 @@ namespace Calc
 		}
 
 		[Test]
-		public void ForegroundColourAppliesToTheSelection()
+		public void FormattingAppliesToTheSelectionAndTheButtonsFollowIt()
 		{
+			MyRichTextBox box = Expressions(child);
+			ToolBarButton bold = TestLayout.Field<ToolBarButton>(parent, "boldToolBarButton");
+			ComboBox fontSize = TestLayout.Field<ComboBox>(parent, "fontSize");
 			Type("1 + 2", 0);
-			Expressions(child).Select(0, 1);
+			box.Select(0, 1);
+			// A toggle button is pushed before its click arrives.
+			bold.Pushed = true;
+			TestLayout.Call(parent, "toolBar_ButtonClick", null, new ToolBarButtonClickEventArgs(bold));
+			fontSize.Text = "14";
+			TestLayout.Call(parent, "fontSize_KeyPress", null, new KeyPressEventArgs('\r'));
+			child.SelectionBackColor = Color.Yellow;
 			child.SelectionColor = Color.Red;
-			Expressions(child).Select(0, 1);
-			Assert.AreEqual(Color.Red.ToArgb(), Expressions(child).SelectionColor.ToArgb());
+			Assert.IsTrue(box.SelectionFont.Bold);
+			Assert.AreEqual(14, box.SelectionFont.SizeInPoints);
+			Assert.AreEqual(Color.Red.ToArgb(), box.SelectionColor.ToArgb());
+
+			box.Select(2, 1);
+			TestLayout.Call(box, "OnSelectionChanged", EventArgs.Empty);
+			Assert.IsFalse(bold.Pushed);
+			Assert.AreEqual(box.BackColor, child.SelectionBackColor);
+			box.Select(0, 1);
+			TestLayout.Call(box, "OnSelectionChanged", EventArgs.Empty);
+			Assert.IsTrue(bold.Pushed);
+			Assert.AreEqual("14", fontSize.Text);
+			Assert.AreEqual(Color.Yellow.ToArgb(), child.SelectionBackColor.ToArgb());
+			// A selection that mixes fonts leaves the font boxes blank.
+			box.Select(0, 3);
+			TestLayout.Call(box, "OnSelectionChanged", EventArgs.Empty);
+			Assert.AreEqual("", fontSize.Text);
 		}
 		#endregion
 
