@@ -254,8 +254,9 @@ namespace Calc
 		{
 			MyRichTextBox box = Expressions(child);
 			ToolBarButton bold = TestLayout.Field<ToolBarButton>(parent, "boldToolBarButton");
+			ToolBarButton italic = TestLayout.Field<ToolBarButton>(parent, "italicToolBarButton");
 			ComboBox fontSize = TestLayout.Field<ComboBox>(parent, "fontSize");
-			Type("1 + 2", 0);
+			Type("1 + 2\n3 * 4", 0);
 			box.Select(0, 1);
 			// A toggle button is pushed before its click arrives.
 			bold.Pushed = true;
@@ -267,11 +268,18 @@ namespace Calc
 			Assert.IsTrue(box.SelectionFont.Bold);
 			Assert.AreEqual(14, box.SelectionFont.SizeInPoints);
 			Assert.AreEqual(Color.Red.ToArgb(), box.SelectionColor.ToArgb());
+			// A background on part of a line, up to its break, stays on that part.
+			box.Select(4, 2);
+			child.SelectionBackColor = Color.Yellow;
 
 			box.Select(2, 1);
 			TestLayout.Call(box, "OnSelectionChanged", EventArgs.Empty);
 			Assert.IsFalse(bold.Pushed);
 			Assert.AreEqual(box.BackColor, child.SelectionBackColor);
+			box.Select(6, 1);
+			Assert.AreEqual(box.BackColor, child.SelectionBackColor);
+			box.Select(4, 1);
+			Assert.AreEqual(Color.Yellow.ToArgb(), child.SelectionBackColor.ToArgb());
 			box.Select(0, 1);
 			TestLayout.Call(box, "OnSelectionChanged", EventArgs.Empty);
 			Assert.IsTrue(bold.Pushed);
@@ -281,6 +289,16 @@ namespace Calc
 			box.Select(0, 3);
 			TestLayout.Call(box, "OnSelectionChanged", EventArgs.Empty);
 			Assert.AreEqual("", fontSize.Text);
+
+			// A second style on the last character of the text keeps the first, and both read back.
+			box.Select(10, 1);
+			bold.Pushed = true;
+			TestLayout.Call(parent, "toolBar_ButtonClick", null, new ToolBarButtonClickEventArgs(bold));
+			italic.Pushed = true;
+			TestLayout.Call(parent, "toolBar_ButtonClick", null, new ToolBarButtonClickEventArgs(italic));
+			box.Select(10, 1);
+			TestLayout.Call(box, "OnSelectionChanged", EventArgs.Empty);
+			Assert.IsTrue(bold.Pushed && italic.Pushed);
 		}
 		#endregion
 

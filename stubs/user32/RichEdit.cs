@@ -26,8 +26,9 @@ namespace Stubs.User32
 		private const UInt32 CFM_SIZE = 0x80000000;
 		private const UInt32 CFM_FONT = CFM_BOLD | CFM_ITALIC | CFM_UNDERLINE | CFM_FACE | CFM_SIZE;
 
-		// Mono's FormatSpecified.BackColor
+		// Mono's FormatSpecified.BackColor and .Font
 		private const int FormatSpecifiedBackColor = 2;
+		private const int FormatSpecifiedFont = 4;
 
 		private const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
@@ -91,8 +92,8 @@ namespace Stubs.User32
 
 		private static void GetCharFormat(RichTextBox box, bool selection, ref CHARFORMAT fmt)
 		{
-			// Mono gives no font for a selection that mixes fonts: the font bits stay cleared.
-			Font font = selection ? box.SelectionFont : box.Font;
+			// A selection that mixes fonts has none: the font bits stay cleared.
+			Font font = selection ? (Font) Selected(box, "Font") : box.Font;
 			fmt.dwMask = 0;
 			fmt.dwEffects = 0;
 			if (font != null)
@@ -103,17 +104,17 @@ namespace Stubs.User32
 				fmt.szFaceName = new char[32];
 				font.Name.CopyTo(0, fmt.szFaceName, 0, Math.Min(font.Name.Length, 31));
 			}
-			Color back = Color.Empty;
-			if (!selection || SelectionBackColor(box, out back))
+			object back = selection ? Selected(box, "BackColor") : Color.Empty;
+			if (back != null)
 			{
 				fmt.dwMask |= CFM_BACKCOLOR;
-				if (back.IsEmpty)
+				if (((Color) back).IsEmpty)
 				{
 					fmt.dwEffects |= CFM_BACKCOLOR;
 				}
 				else
 				{
-					fmt.crBackColor = ColorTranslator.ToWin32(back);
+					fmt.crBackColor = ColorTranslator.ToWin32((Color) back);
 				}
 			}
 		}
@@ -133,22 +134,21 @@ namespace Stubs.User32
 			int length = box.SelectedText.Length;
 			if ((fmt.dwMask & CFM_FONT) != 0)
 			{
-				// Each run of one font keeps what the message does not set. The runs go from the
-				// end, as Mono can lose the format of the text after a run that it formats.
+				// Each run of one font keeps what the message does not set.
 				for (int end = start + length, run; end > start; end = run)
 				{
 					box.Select(end - 1, 1);
-					Font font = box.SelectionFont;
+					Font font = (Font) Selected(box, "Font");
 					for (run = end - 1; run > start; run--)
 					{
 						box.Select(run - 1, 1);
-						if (!font.Equals(box.SelectionFont))
+						if (!font.Equals(Selected(box, "Font")))
 						{
 							break;
 						}
 					}
 					box.Select(run, end - run);
-					box.SelectionFont = Changed(font, fmt);
+					Format(box, Changed(font, fmt), Color.Empty, FormatSpecifiedFont);
 					Streamline(box);
 				}
 				box.Select(start, length);
@@ -156,7 +156,7 @@ namespace Stubs.User32
 			if ((fmt.dwMask & CFM_BACKCOLOR) != 0)
 			{
 				bool automatic = (fmt.dwEffects & CFM_BACKCOLOR) != 0;
-				SetSelectionBackColor(box, automatic ? Color.Empty : ColorTranslator.FromWin32(fmt.crBackColor));
+				Format(box, null, automatic ? Color.Empty : ColorTranslator.FromWin32(fmt.crBackColor), FormatSpecifiedBackColor);
 				Streamline(box);
 				box.Select(start, length);
 			}
@@ -192,62 +192,80 @@ namespace Stubs.User32
 
 		#endregion
 
-		#region Back colour
+		#region Text runs
 
 		// Mono's SelectionBackColor only keeps the value last set. The colour drawn is each text
 		// run's (LineTag's) BackColor, which only Mono's internal Document reads and formats, as
 		// its own SelectionColor does for the fore colour; Color.Empty is the automatic background.
+		// The font is read and set on the runs too.
 
 		/// <summary>
-		/// False when the selection mixes back colours.
+		/// The Font or BackColor of the runs that hold the selection, or of the run before the
+		/// caret; null where they differ. Mono's own SelectionFont reads the wrong run at the end
+		/// of the text.
 		/// </summary>
-		private static bool SelectionBackColor(RichTextBox box, out Color color)
+		private static object Selected(RichTextBox box, string name)
 		{
 			object document = Member(box, "document");
 			object start = Member(document, "selection_start");
 			object end = Member(document, "selection_end");
-			int first = (int) Member(start, "pos") + (box.SelectionLength > 0 ? 1 : 0);
-			object tag = Call(Member(start, "line"), "FindTag", first);
-			object last = box.SelectionLength > 0 ? Call(Member(end, "line"), "FindTag", Member(end, "pos")) : tag;
-			bool found = false;
-			color = Color.Empty;
-			for (; tag != null; tag = Call(document, "NextTag", tag))
+			object startLine = Member(start, "line");
+			bool selected = box.SelectedText.Length > 0;
+			// Counted from 1 on their lines: the first character selected and the one after the
+			// last, or for a caret the one before it (the first one at a line's start).
+			int line = (int) Member(startLine, "line_no");
+			int first = Math.Max((int) Member(start, "pos") + (selected ? 1 : 0), 1);
+			int last = selected ? (int) Member(Member(end, "line"), "line_no") : line;
+			int after = selected ? (int) Member(end, "pos") + 1 : first + 1;
+			object value = null;
+			for (object tag = Member(startLine, "tags"); tag != null; tag = Call(document, "NextTag", tag))
 			{
-				// Formatting leaves empty runs behind; they colour nothing.
-				if ((int) Member(tag, "Length") > 0)
-				{
-					Color back = (Color) Member(tag, "BackColor");
-					if (found && !back.Equals(color))
-					{
-						return false;
-					}
-					color = back;
-					found = true;
-				}
-				if (tag == last)
+				int on = (int) Member(Member(tag, "Line"), "line_no");
+				if (on > last || (on == last && (int) Member(tag, "Start") >= after))
 				{
 					break;
 				}
+				// Formatting leaves empty runs behind; they hold nothing.
+				if ((on > line || (int) Member(tag, "End") > first) && (int) Member(tag, "Length") > 0)
+				{
+					object run = Member(tag, name);
+					if (value != null && !value.Equals(run))
+					{
+						return null;
+					}
+					value = run;
+				}
 			}
-			return true;
+			// An empty line holds only an empty run.
+			return value ?? Member(Member(startLine, "tags"), name);
 		}
 
-		private static void SetSelectionBackColor(RichTextBox box, Color color)
+		/// <summary>
+		/// Sets the font or the back colour of the selection, as Mono's own SelectionFont does. Where
+		/// the selection ends on a later line, Mono's Document.FormatText formats one character
+		/// more there than it is given, so it is given one less.
+		/// </summary>
+		private static void Format(RichTextBox box, Font font, Color back, int formatSpecified)
 		{
 			object document = Member(box, "document");
 			object start = Member(document, "selection_start");
 			object end = Member(document, "selection_end");
+			object startLine = Member(start, "line");
+			int endPos = (int) Member(end, "pos") + (startLine == Member(end, "line") ? 1 : 0);
 			MethodInfo format = document.GetType().GetMethod("FormatText", Any);
-			object specified = Enum.ToObject(format.GetParameters()[7].ParameterType, FormatSpecifiedBackColor);
-			format.Invoke(document, new object[] { Member(start, "line"), (int) Member(start, "pos") + 1,
-				Member(end, "line"), (int) Member(end, "pos") + 1, null, Color.Empty, color, specified });
-			box.Invalidate();
+			object specified = Enum.ToObject(format.GetParameters()[7].ParameterType, formatSpecified);
+			format.Invoke(document, new object[] { startLine, (int) Member(start, "pos") + 1,
+				Member(end, "line"), endPos, font, Color.Empty, back, specified });
+			// Lays the lines out again for the new font and repaints them.
+			document.GetType().GetMethod("UpdateView", Any, null, new Type[] { startLine.GetType(), typeof(int) }, null)
+				.Invoke(document, new object[] { startLine, 0 });
 		}
 
 		/// <summary>
-		/// Drops the empty runs that formatting leaves in the selection's lines, and joins runs of
-		/// one format, as Mono's own editing does; its next formatting and selection trip on them.
-		/// The caller selects again, so that the selection holds the runs that stay.
+		/// Drops the empty runs that formatting leaves in the selection's lines, and joins runs
+		/// whose font, colour and back colour agree; Mono's next formatting and selection trip on
+		/// them. Mono's own Line.Streamline joins runs whatever their back colours. The caller
+		/// selects again, so that the selection holds the runs that stay.
 		/// </summary>
 		private static void Streamline(RichTextBox box)
 		{
@@ -256,7 +274,28 @@ namespace Stubs.User32
 			int last = (int) Member(Member(Member(document, "selection_end"), "line"), "line_no");
 			for (int i = first; i <= last; i++)
 			{
-				Call(Call(document, "GetLine", i), "Streamline", Member(document, "Lines"));
+				object tag = Member(Call(document, "GetLine", i), "tags");
+				for (object next = Member(tag, "Next"); next != null; next = Member(tag, "Next"))
+				{
+					// An empty run takes its neighbour's format, so that the two join; as in
+					// Mono's own, the text's last run stays, even when empty.
+					if ((int) Member(tag, "Length") == 0)
+					{
+						Call(tag, "CopyFormattingFrom", next);
+					}
+					else if ((int) Member(next, "Length") == 0 && (Member(next, "Next") != null || i < (int) Member(document, "Lines")))
+					{
+						Call(next, "CopyFormattingFrom", tag);
+					}
+					if (!tag.Equals(next) || !Member(tag, "BackColor").Equals(Member(next, "BackColor")))
+					{
+						tag = next;
+					}
+					else
+					{
+						Call(tag, "Combine", next);
+					}
+				}
 			}
 		}
 
