@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Windows.Forms;
 using NUnit.Framework;
 using Pelvavio.Mathematics;
@@ -13,6 +14,7 @@ namespace Calc
 		[TestCase("x + 1", "error.unknown.variable")]
 		[TestCase("(1 + 2", "error.parentheses")]
 		[TestCase("* 2", "error.begin")]
+		[TestCase(" ", "error.begin")]
 		[TestCase("2 +", "error.end")]
 		[TestCase("2 3", "error.sequence")]
 		[TestCase("1, 2", "error.comma")]
@@ -94,6 +96,15 @@ namespace Calc
 			Assert.AreEqual(new string[] { "gravity", "k", "pi" }, new string[] { mine.Nodes[0].Text, mine.Nodes[1].Text, mine.Nodes[2].Text });
 			Assert.AreEqual("two thirds", mine.Nodes[1].Tag);
 			Assert.AreEqual((int) ImageListIcons.Leaf, mine.Nodes[0].ImageIndex);
+
+			// A comment, an item with no hint and a second item with the same key are left out of
+			// the tree and the values alike.
+			File.WriteAllText(file, File.ReadAllText(file).Replace("<folder name=\"Constants\"", "<!-- c --><item key=\"h\" value=\"6\" /><item key=\"c\" value=\"1\" hint=\"c\" /><item key=\"c\" value=\"2\" hint=\"c\" /><folder name=\"Constants\""));
+			parser = new XmlParser(file);
+			Assert.AreEqual(new string[] { "c", "Constants", "Mine" }, new string[] { parser.Subtree.Nodes[0].Text, parser.Subtree.Nodes[1].Text, parser.Subtree.Nodes[2].Text });
+			Assert.AreEqual(3, parser.Subtree.Nodes.Count);
+			Assert.AreEqual("1", parser.Values["c"]);
+			Assert.IsFalse(parser.Values.Contains("h"));
 		}
 
 		[Test]

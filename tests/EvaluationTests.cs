@@ -75,16 +75,23 @@ namespace Calc
 		{
 			ToolBox.Instance.Functions.Add("twice", "1", "@1 * 2");
 			ToolBox.Instance.Functions.Add("loop", "1", "loop(@1)");
+			// pair calls twice, then back, which calls pair again, then itself.
+			ToolBox.Instance.Functions.Add("pair", "1", "twice(@1) + back(@1) + pair(@1)");
+			ToolBox.Instance.Functions.Add("back", "1", "pair(@1)");
+			ToolBox.Instance.Functions.Add("all", "variable", "sum(@1)");
 			try
 			{
 				Assert.AreEqual("42", TestLayout.Evaluate("twice(20) + 2"));
 				Assert.AreEqual("5/3", TestLayout.Evaluate("twice(5/6)"));
 				Assert.AreEqual(new string[] { Strings.Get("error.udf") }, TestLayout.Errors("loop(1)"));
+				Assert.AreEqual(new string[] { Strings.Get("error.udf") }, TestLayout.Errors("pair(1)"));
+				Assert.AreEqual(new string[] { Strings.Get("error.udf") }, TestLayout.Errors("all(1, 2)"));
+				Assert.AreEqual("42", TestLayout.Evaluate("twice(20) + 2"));
 			}
 			finally
 			{
-				ToolBox.Instance.Functions.Remove("twice");
-				ToolBox.Instance.Functions.Remove("loop");
+				foreach (string name in new string[] { "twice", "loop", "pair", "back", "all" })
+					ToolBox.Instance.Functions.Remove(name);
 			}
 		}
 		#endregion

@@ -183,6 +183,11 @@ namespace Calc
 			Expressions(child).AppendText("1");
 			TestLayout.Answering(DialogResult.Cancel, delegate { parent.menuClose_Click(null, EventArgs.Empty); });
 			Assert.AreEqual(1, parent.MdiChildren.Length);
+			// Yes, then Cancel in the save dialog: the document stays, still changed.
+			int answers = 0;
+			TestLayout.Answering(delegate(Form f) { f.DialogResult = answers++ == 0 ? DialogResult.Yes : DialogResult.Cancel; }, delegate { parent.menuClose_Click(null, EventArgs.Empty); });
+			Assert.AreEqual(new int[] { 2, 1 }, new int[] { answers, parent.MdiChildren.Length });
+			StringAssert.EndsWith("*", child.Text);
 			TestLayout.Answering(DialogResult.No, delegate { parent.menuClose_Click(null, EventArgs.Empty); });
 			Assert.AreEqual(0, parent.MdiChildren.Length);
 			// With no document the smaller menu shows.
@@ -406,7 +411,51 @@ namespace Calc
 				TestLayout.Call(parent, "InsertToken");
 				Expressions(child).AppendText(" ");
 			}
+			// Enter or a double-click with no node selected inserts nothing.
+			builder.SelectedNode = null;
+			TestLayout.Call(parent, "InsertToken");
 			Assert.AreEqual("pow( ?, ? ) sum(...) pi ", Expressions(child).Text);
+		}
+
+		[Test]
+		public void BuilderDragAcceptsOnlyAFolderOfTheItemsOwnTree()
+		{
+			TreeNode other = BuilderNode("Functions", "Other");
+			TestLayout.Call(parent, "AddNewFunction", other, "twice", "1", "twice(x)", "@1 * 2");
+			TreeNode twice = other.Nodes[other.Nodes.Count - 1];
+			try
+			{
+				DataObject sin = new DataObject(new object[] { BuilderNode("Functions", "Trigonometric", "sin"), Subtree.Function });
+				TreeNode root = TestLayout.Field<TreeView>(parent, "builder").Nodes[0];
+				// Another folder of the same tree; a function; the root; empty space; a drag
+				// from outside the program.
+				Assert.AreEqual(new DragDropEffects[] { DragDropEffects.Copy, DragDropEffects.None, DragDropEffects.None, DragDropEffects.None, DragDropEffects.None },
+					new DragDropEffects[] { DragOver(sin, other), DragOver(sin, twice), DragOver(sin, root), DragOver(sin, null), DragOver(new DataObject("text"), other) });
+			}
+			finally
+			{
+				TestLayout.Field<TreeView>(parent, "builder").SelectedNode = twice;
+				TestLayout.Call(parent, "Delete_Click", null, EventArgs.Empty);
+			}
+		}
+
+		/// <summary>
+		/// The effect that the builder answers for data dragged over node, or below the last
+		/// node when node is null; the effect passed in is the one left by the node before.
+		/// </summary>
+		private DragDropEffects DragOver(IDataObject data, TreeNode node)
+		{
+			TreeView builder = TestLayout.Field<TreeView>(parent, "builder");
+			Point p = new Point(5, builder.ClientSize.Height - 5);
+			if (node != null)
+			{
+				node.EnsureVisible();
+				p = new Point(node.Bounds.X + 2, node.Bounds.Y + node.Bounds.Height / 2);
+			}
+			p = builder.PointToScreen(p);
+			DragEventArgs e = new DragEventArgs(data, 0, p.X, p.Y, DragDropEffects.Copy, DragDropEffects.Copy);
+			TestLayout.Call(parent, "builder_DragOver", builder, e);
+			return e.Effect;
 		}
 
 		[Test]

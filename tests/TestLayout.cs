@@ -96,19 +96,20 @@ namespace Calc
 		}
 
 		/// <summary>
-		/// Runs action while a timer answers the first modal form that opens meanwhile with answer.
+		/// Runs action while a timer answers each modal form that opens meanwhile with answer.
 		/// </summary>
 		public static void Answering(Action<Form> answer, Action action)
 		{
 			Timer timer = new Timer();
 			timer.Interval = 100;
+			Form answered = null;
 			timer.Tick += delegate
 			{
 				foreach (Form f in Application.OpenForms)
 				{
-					if (f.Modal)
+					if (f.Modal && f != answered)
 					{
-						timer.Stop();
+						answered = f;
 						answer(f);
 						return;
 					}

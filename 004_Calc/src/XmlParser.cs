@@ -45,7 +45,8 @@ namespace Calc
         private TreeNode subtree = new TreeNode();
 
         /// <summary>
-        /// Hashtable.Add throws on a duplicate key, so keys in one file must be unique.
+        /// Hashtable.Add throws on a duplicate key, so an item whose key is already in the file
+        /// is left out.
         /// </summary>
         private IDictionary values = new Hashtable();
         private IDictionary definitions = new Hashtable();
@@ -105,7 +106,7 @@ namespace Calc
             TreeNode empty;
 
             // Whitespace or comment nodes are walked as well; they have no attributes and end up
-            // in the catch.
+            // in the catch, which leaves them out.
             foreach( XmlNode node in nodes )  {
 
                 //if the node has children recurse and add it as folder
@@ -118,12 +119,13 @@ namespace Calc
                      try
                     {
                         //add the key as a tree node and
-                        item = tree.Nodes.Add(node.Attributes["key"].Value);
+                        item = new TreeNode(node.Attributes["key"].Value);
                         item.Tag = node.Attributes["hint"].Value;
                         
                         // Every leaf goes into values, whether or not it is a user-defined
-                        // function.
+                        // function. The node joins the tree only once its value is in.
                         values.Add( node.Attributes["key"].Value, node.Attributes["value"].Value );
+                        tree.Nodes.Add(item);
 
                         if( IsUDF( node ) )
                         {
@@ -137,6 +139,10 @@ namespace Calc
                     }
                     catch
                     {
+                        // A comment, or an item that could not be read, adds nothing
+                        if( node.Attributes == null || node.Attributes["name"] == null )  {
+                            continue;
+                        }
                         //add an empty folder to the tree nodes
                         empty = tree.Nodes.Add(node.Attributes["name"].Value);
                         SetIcon(empty, ImageListIcons.ClosedFolder);

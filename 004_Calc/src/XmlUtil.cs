@@ -20,8 +20,14 @@ namespace Calc
             XmlDocument document = new XmlDocument();
             XmlTextReader xr = new XmlTextReader(file);
             xr.XmlResolver = null;
-            document.Load(xr);
-            xr.Close();
+            try
+            {
+                document.Load(xr);
+            }
+            finally
+            {
+                xr.Close();
+            }
 
             return document;
         }

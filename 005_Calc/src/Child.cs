@@ -185,7 +185,14 @@ namespace Calc
 					try
 					{
 						file = new FileStream(newfile, FileMode.OpenOrCreate);
-						Save(file, rtf);
+						// Save shows its own error; the unwritten file then goes as below, without
+						// a second message.
+						if (!Save(file, rtf))
+						{
+							file.Close();
+							File.Delete(newfile);
+							return;
+						}
 
 						// The previous stream is closed only after the new file has been written.
 						// The new stream is then kept open as openFile for later SaveFile calls.
@@ -211,7 +218,8 @@ namespace Calc
 			}
 		}
 
-		private void Save(FileStream fs, bool rtf)
+		/// <returns>false when writing failed and the error was shown</returns>
+		private bool Save(FileStream fs, bool rtf)
 		{
 			try
 			{
@@ -233,11 +241,13 @@ namespace Calc
 				isDirty = false;
 				isRTF = rtf;
 				this.Text = fs.Name;
+				return true;
 			}
 			catch (Exception ex)
 			{
 				MessageBox.Show(this, ex.Message, "Error", 
 					MessageBoxButtons.OK, MessageBoxIcon.Error);
+				return false;
 			}
 		}
 
@@ -297,8 +307,9 @@ namespace Calc
 		{
 			base.OnClosing (e);
 
-			// Yes saves first, No closes without saving, and Cancel keeps the window open. The
-			// stream is closed only when the close goes ahead.
+			// Yes saves first, No closes without saving, and Cancel keeps the window open, as does
+			// a save that was cancelled or failed. The stream is closed only when the close goes
+			// ahead.
 			if (isDirty)
 			{
 				DialogResult dr = MessageBox.Show(this, Strings.Get("save.question"), 
@@ -308,6 +319,7 @@ namespace Calc
 				{
 					case DialogResult.Yes:
 						SaveFile();
+						e.Cancel = isDirty;
 						break;
 					case DialogResult.Cancel:
 						e.Cancel = true;
@@ -1063,6 +1075,9 @@ namespace Calc
 			myPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
 
 			g.DrawRectangle(myPen, start1.X, start1.Y, end1.X-start1.X, delta);
+			myPen.Dispose();
+			myBrush.Dispose();
+			g.Dispose();
 		}
 		#endregion
 

@@ -160,16 +160,19 @@ namespace Calc
 			// Color.Empty means the selection has no single colour, so no bar is drawn.
 			if (foreColor != Color.Empty)
 			{
-				pen = new Pen(new SolidBrush(foreColor), 3);
+				pen = new Pen(foreColor, 3);
 				// Draws a colour bar under the foreground button. The x values 356 and 380 are
 				// tied to the toolbar's current button layout and must move with it.
 				graphics.DrawRectangle(pen, 356, 16, 15, 1);			
+				pen.Dispose();
 			}
 			if (backColor != Color.Empty)
 			{
-				pen = new Pen(new SolidBrush(backColor), 3);
+				pen = new Pen(backColor, 3);
 				graphics.DrawRectangle(pen, 380, 16, 15, 1);
+				pen.Dispose();
 			}
+			graphics.Dispose();
 		}
 
 		private void ResizeStatusBarSemaphore()
@@ -181,6 +184,8 @@ namespace Calc
 			System.Drawing.Graphics graphics = statusBar1.CreateGraphics();
 			float greenWidth = graphics.MeasureString(Strings.Get("statusbar.semaphore.green"), font).Width;
 			float redWidth = graphics.MeasureString(Strings.Get("statusbar.semaphore.red"), font).Width;
+			font.Dispose();
+			graphics.Dispose();
 
 			// Adding 0.5 before truncating rounds to the nearest pixel. For example, 41.3 and 37.8
 			// give 41, and the panel becomes 45 with 4 pixels of padding.
@@ -1482,9 +1487,11 @@ namespace Calc
 			Point p = tree.PointToClient( new Point( e.X, e.Y ) );
 			TreeNode nodeOver = tree.GetNodeAt(p.X, p.Y);
 
-			// Check if we are dragging this to anywhere
-			if( nodeOver == null ) 
+			// Check if we are dragging this to anywhere below the root, and an item of this tree.
+			// The effect of the last node passed over stays unless it is cleared here.
+			if( nodeOver == null || nodeOver.Parent == null || !e.Data.GetDataPresent( typeof(object[]) ) ) 
 			{
+				e.Effect = DragDropEffects.None;
 				return;
 			}
 			// The payload is the two-element array built in builder_ItemDrag: [0] the node, [1]
@@ -1497,9 +1504,9 @@ namespace Calc
 			Subtree nodeOverSubtree = GetSubtree(nodeOver);
 
 			// A drop is accepted only inside the subtree the item came from. The target must not
-			// be a variable node (image 3) and must not be the item's current parent, since
-			// dropping there would change nothing.
-			if(originalSubtree == nodeOverSubtree && nodeOver.ImageIndex != 3 && toDrag.Parent != nodeOver )
+			// be a variable node (image 3) or a function node (image 4), and must not be the item's
+			// current parent, since dropping there would change nothing.
+			if(originalSubtree == nodeOverSubtree && nodeOver.ImageIndex != 3 && nodeOver.ImageIndex != 4 && toDrag.Parent != nodeOver )
 			{
 				e.Effect = DragDropEffects.Copy; 
 			}
@@ -2027,9 +2034,9 @@ namespace Calc
 		private void InsertToken()
 		{
 			TreeNode node = builder.SelectedNode;
-			int index = node.ImageIndex;
+			int index = node == null ? 2 : node.ImageIndex;
 
-			// Nothing to insert for the root node
+			// Nothing to insert for the root node, or with no node selected
 			if( index == 2 ) 
 			{
 				return;

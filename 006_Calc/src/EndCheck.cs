@@ -7,7 +7,8 @@ namespace Calc {
 	class EndCheck : ExpressionCheck {
 		/// <see cref="ExpressionCheck.Check"/>
 		override public IList Check(TokensFacade tf) {
-			// Depends on the same nonempty token list as the begin check.
+			// With no token, the begin check has already reported the blank text.
+			if (tf.Count == 0) return errors;
 			TokenData t = tf[tf.Count - 1];
 			if (!(t.Token is Number || t.Token is Variable || t.Token is ClosedParenthesis)) {
 				errors.Add(new CheckResult(Strings.Get("error.end"), t.Index, t.Length));

@@ -40,13 +40,13 @@ namespace Calc {
 					
 					// Control of recursion in UDF
 					try {
-						// The table is static and shared across the nested Checker runs, so adding
-						// a name already present throws and marks a definition that refers back to
+						// The table is static and shared across the nested Checker runs, and holds
+						// the functions being checked from the outermost run down, so adding a
+						// name already present throws and marks a definition that refers back to
 						// itself.
 						cycle.Add(v, null);
 					} catch {
 						errors.Add(new CheckResult(Strings.Get("error.udf"), t.Index, t.Length));
-						cycle.Clear();
 						// After a recursion or empty-definition error the loop stops, so later
 						// functions in the expression are not checked.
 						break;
@@ -57,12 +57,13 @@ namespace Calc {
 					// A definition must be non-blank and contain at least one '@' placeholder.
 					if (d.Trim() == "" || d.IndexOf('@') < 0) {
 						errors.Add(new CheckResult(Strings.Get("error.udf"), t.Index, t.Length));
-						cycle.Clear();
+						cycle.Remove(v);
 						break;
 					}
 					
-					// Controls the number of arguments
-					int n = int.Parse(f.GetValue(v));
+					// Controls the number of arguments; a variable count has no numbered
+					// placeholders to check
+					int n = f.GetValue(v) == "variable" ? 0 : int.Parse(f.GetValue(v));
 					// Placeholders are replaced from the highest number down so that "@1" does not
 					// also rewrite the start of "@10"; a number missing from the definition is an
 					// error.
@@ -86,8 +87,8 @@ namespace Calc {
 							errors.Add(new CheckResult(Strings.Get("error.udf"), t.Index, t.Length));
 					}
 					
-					//Limpiar tabla
-					cycle.Clear();
+					// This function is checked: only the ones that called it stay in the table
+					cycle.Remove(v);
 				}
 			}
 			return errors;

@@ -28,6 +28,8 @@ namespace Calc
             g.FillRectangle(b, top, left, width - left, height);
             string statusString = Strings.Get("statusbar.semaphore.green");
             g.DrawString(statusString, StatusBarFont, StatusBarBrush, 1, 5);
+            b.Dispose();
+            g.Dispose();
         }
 
         public static void StatusBarError(StatusBar statusBar, int width)
@@ -37,6 +39,8 @@ namespace Calc
             g.FillRectangle(b, top, left, width - left, height);
             string statusString = Strings.Get("statusbar.semaphore.red");
             g.DrawString(statusString, StatusBarFont, StatusBarBrush, 1, 5);
+            b.Dispose();
+            g.Dispose();
         }
 
     }
