@@ -836,8 +836,8 @@ namespace Calc
 			if (this.expressions.Text.Trim() == String.Empty)
 				return;
 
-			string expressions = this.expressions.Text;
-			ExpressionSplit es = new ExpressionSplit(expressions, this.expressions.SelectionStart);
+			string text = this.expressions.Text;
+			ExpressionSplit es = new ExpressionSplit(text, this.expressions.SelectionStart);
 			this.expressions.Select(es.Start, es.Length);
 		}
 
@@ -847,11 +847,11 @@ namespace Calc
 			{
 				// With no selection, ExpressionSplit picks the expression around the caret, and
 				// start receives its offset in the whole text.
-				string expressions = this.expressions.Text;
-				ExpressionSplit es = new ExpressionSplit(expressions, this.expressions.SelectionStart);
-				expressions = expressions.Substring(es.Start, es.Length);
+				string text = this.expressions.Text;
+				ExpressionSplit es = new ExpressionSplit(text, this.expressions.SelectionStart);
+				text = text.Substring(es.Start, es.Length);
 				start = es.Start;
-				return expressions;	// whole expression
+				return text;	// whole expression
 			}
 			else
 			{
@@ -1044,10 +1044,10 @@ namespace Calc
 		}
 
 		/// <summary>
-		/// index1 and index2 are the list columns that hold the character index and length. The
-		/// outline is drawn straight onto the control and is cleared by the next Refresh.
+		/// indexColumn and lengthColumn are the list columns that hold the character index and
+		/// length. The outline is drawn straight onto the control and is cleared by the next Refresh.
 		/// </summary>
-		private void RectangleExpression(ListView lv, int index1, int index2)
+		private void RectangleExpression(ListView lv, int indexColumn, int lengthColumn)
 		{
 			ListView.SelectedIndexCollection sic = lv.SelectedIndices;
 			if (sic.Count == 0)
@@ -1056,8 +1056,8 @@ namespace Calc
 
 			ListViewItem lvi = lv.Items[sic[0]];
 			ListViewItem.ListViewSubItemCollection svc = lvi.SubItems;
-			int start = int.Parse(svc[index1].Text);
-			int length = int.Parse(svc[index2].Text);
+			int start = int.Parse(svc[indexColumn].Text);
+			int length = int.Parse(svc[lengthColumn].Text);
 
 			Point start1 = this.expressions.GetPositionFromCharIndex(start);
 			Point end1 = this.expressions.GetPositionFromCharIndex(start + length);

@@ -43,15 +43,15 @@ namespace Calc
 			
 		public IList Result()
 		{
-			IList offscreen = new ArrayList();
+			IList steps = new ArrayList();
 			// A lone number is still normalized through UnaryPlus so that one step is recorded.
 			if (tokens.Count == 1)
 			{
 				Number num = (Number) tokens[0];
 				tokens[0] = num.UnaryPlus();
 				
-				offscreen.Add(tokens.Expression);
-				return offscreen;
+				steps.Add(tokens.Expression);
+				return steps;
 			}
 			
 			// Each pass reduces the tokens by one operation and records the resulting expression
@@ -60,10 +60,10 @@ namespace Calc
 			{
 				PerformStepOfEvaluation();
 				
-				offscreen.Add(tokens.Expression);
+				steps.Add(tokens.Expression);
 			}
 			
-			return offscreen;
+			return steps;
 		}
 
 		/*
@@ -160,17 +160,17 @@ namespace Calc
 			
 			// Current operater was found =================================
 				
-			UnaryOperatorEvaluation lef = new UnaryOperatorEvaluation(tokens, pos - 1);
-			Token left = lef.Result;
+			UnaryOperatorEvaluation leftEvaluation = new UnaryOperatorEvaluation(tokens, pos - 1);
+			Token left = leftEvaluation.Result;
 			Token op = tokens[ pos ];
 			
 			// The right operand may carry sign prefixes, so the number is found by scanning past
 			// them.
-			int _pos = pos;
-			while (!(tokens[_pos] is Number)) _pos++;
+			int rightPos = pos;
+			while (!(tokens[rightPos] is Number)) rightPos++;
 			
-			UnaryOperatorEvaluation rig = new UnaryOperatorEvaluation(tokens, _pos);
-			Token right = rig.Result;
+			UnaryOperatorEvaluation rightEvaluation = new UnaryOperatorEvaluation(tokens, rightPos);
+			Token right = rightEvaluation.Result;
 			OperatorEvaluation oe = new OperatorEvaluation((Number) left, op.Value, (Number) right);
 			Token resvalue = oe.Result;
 			

@@ -37,12 +37,12 @@ namespace Calc
 			{
 				Token token = tokens[ i ];
 				if (!(token is BinaryOperator)) continue;
-				string upstream = token.Value;
+				string op = token.Value;
 				int priority = int.Parse(PriorityList[ token.Value ].ToString());
 				// Ties normally keep the leftmost operator; "**" instead takes the rightmost of
 				// equal priority, so "2**3**2" evaluates "3**2" first.
 				if (((priority > maxValue)) ||
-					(upstream == "**" && priority == maxValue))
+					(op == "**" && priority == maxValue))
 				{
 					maxValue = priority;
 					maxPos = i;

@@ -306,8 +306,8 @@ namespace Calc
 				errorProvider.SetError(tb_key, Strings.Get("item.invalid.name"));
 				return false;
 			}
-            IDictionary tb = ToolBox.Instance.Variables;
-			if(tb.Contains(tb_key.Text))
+            IDictionary variables = ToolBox.Instance.Variables;
+			if(variables.Contains(tb_key.Text))
 			{
 				errorProvider.SetError(tb_key, Strings.Get("item.variable.exists"));
 				return false;

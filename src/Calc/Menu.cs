@@ -20,8 +20,8 @@ namespace Calc
         {
             if (primary == null)
             {
-                Menu1 secondary = new Menu1(parent);
-                primary = secondary.GetMenu();
+                Menu1 menu = new Menu1(parent);
+                primary = menu.GetMenu();
             }
             return primary;
         }
@@ -123,12 +123,10 @@ namespace Calc
 			MenuItem main	= new MenuItem(Strings.Get("menu.command"));
 			root.MenuItems.Add(main);
             MenuItem item1	= new MenuItem(Strings.Get("menu.command.evaluate"), new EventHandler(parent.menuEvaluate_Click), Shortcut.CtrlE);
-            // Added in the order item1, item3, separator, item2, item4, so explain sits right
-            // under evaluate despite its variable name.
-            MenuItem item3	= new MenuItem(Strings.Get("menu.command.explain"),  new EventHandler(parent.menuExplain_Click),  Shortcut.CtrlL);
-            MenuItem item2	= new MenuItem(Strings.Get("menu.command.select"),   new EventHandler(parent.menuSelect_Click),   Shortcut.CtrlR);
+            MenuItem item2	= new MenuItem(Strings.Get("menu.command.explain"),  new EventHandler(parent.menuExplain_Click),  Shortcut.CtrlL);
+            MenuItem item3	= new MenuItem(Strings.Get("menu.command.select"),   new EventHandler(parent.menuSelect_Click),   Shortcut.CtrlR);
             MenuItem item4	= new MenuItem(Strings.Get("menu.command.builder"),  new EventHandler(parent.menuBuilder_Click),  Shortcut.CtrlB);
-            main.MenuItems.AddRange(new MenuItem[] {item1, item3, new MenuItem("-"), item2, item4});
+            main.MenuItems.AddRange(new MenuItem[] {item1, item2, new MenuItem("-"), item3, item4});
 		}
 
 		private void BuildWindow()

@@ -2082,8 +2082,8 @@ namespace Calc
 				Child c = (Child)ActiveMdiChild;
 				// Text that is not a whole number makes Parse throw; focus then returns to the box
 				// for correction.
-				int fontSize = Int32.Parse(this.fontSize.Text);
-				c.SetSelectionHeight(fontSize);
+				int size = Int32.Parse(this.fontSize.Text);
+				c.SetSelectionHeight(size);
 			}
 				
 			catch

@@ -5,19 +5,19 @@ namespace Calc {
 	/// Defines a class used to simplify token data
 	/// </summary>
 	internal class TokensFacade {
-		Parser p;
-		Tokens t;
+		Parser parser;
+		Tokens tokens;
 
 		/// <summary>
 		/// Initializes a new instance of TokensFacade class
 		/// </summary>
-		/// <param name="p">The parser</param>
+		/// <param name="parser">The parser</param>
 		/// <param name="size">The byte size of numbers</param>
-		public TokensFacade(Parser p, Pelvavio.Mathematics.NumberSize size) {
+		public TokensFacade(Parser parser, Pelvavio.Mathematics.NumberSize size) {
 			// The token list is built once here; each indexer call reads the token at position i
 			// and the parser result at the same position, so both sequences must stay aligned.
-			this.p = p;
-			t = new Tokens(p, size, ToolBox.Instance.Variables);
+			this.parser = parser;
+			tokens = new Tokens(parser, size, ToolBox.Instance.Variables);
 		}
 		
 		/// <summary>
@@ -25,7 +25,7 @@ namespace Calc {
 		/// </summary>
 		public int Count {
 			get {
-				return t.Count;
+				return tokens.Count;
 			}
 		}
 
@@ -34,7 +34,7 @@ namespace Calc {
 		/// </summary>
 		public string Expression {
 			get {
-				return p.Expression;
+				return parser.Expression;
 			}
 		}
 		
@@ -47,11 +47,11 @@ namespace Calc {
 			get {
 				// A struct is returned by value, so changing the copy never alters the token list.
 				TokenData t;
-				t.Token = this.t[i];
-				t.Value = p[i].Value;
-				t.Index = p[i].Position;
-				t.Length = p[i].Length;
-				t.Name = Strings.Get(p[i].Name);
+				t.Token = tokens[i];
+				t.Value = parser[i].Value;
+				t.Index = parser[i].Position;
+				t.Length = parser[i].Length;
+				t.Name = Strings.Get(parser[i].Name);
 				return t;
 			}
 		}

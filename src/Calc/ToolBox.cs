@@ -23,12 +23,12 @@ namespace Calc
         #endregion
 
         #region Member Variables
-        private Functions f;
-        private System.Collections.IDictionary v; 
-        private System.Collections.IDictionary o; 
-        private System.Windows.Forms.TreeNode tf;
-        private System.Windows.Forms.TreeNode tv;
-        private System.Windows.Forms.TreeNode to;
+        private Functions functions;
+        private System.Collections.IDictionary variables; 
+        private System.Collections.IDictionary operators; 
+        private System.Windows.Forms.TreeNode functionsSubtree;
+        private System.Windows.Forms.TreeNode variablesSubtree;
+        private System.Windows.Forms.TreeNode operatorsSubtree;
         #endregion
 
         #region Constructors
@@ -42,19 +42,19 @@ namespace Calc
             XmlParser pf = new XmlParser(Paths.Functions);
             // Only the functions file keeps its definitions; those from the variables and
             // operators files are dropped.
-            f = new Functions(pf.Values, pf.Definitions);
-            tf = pf.Subtree;
+            functions = new Functions(pf.Values, pf.Definitions);
+            functionsSubtree = pf.Subtree;
 
             // variables
             XmlParser pv = new XmlParser(Paths.Variables);
-            v = pv.Values;
-            tv = pv.Subtree;
+            variables = pv.Values;
+            variablesSubtree = pv.Subtree;
 
             // operator
             XmlParser po = new XmlParser(Paths.Operators);
             // Operators are exposed only as a raw key-to-value table with no wrapper class.
-            o = po.Values;
-            to = po.Subtree;
+            operators = po.Values;
+            operatorsSubtree = po.Subtree;
         }
         #endregion
 
@@ -63,7 +63,7 @@ namespace Calc
         {
             get
             {
-                return f;
+                return functions;
             }
         }
 
@@ -75,7 +75,7 @@ namespace Calc
         {
             get
             {
-                return v;
+                return variables;
             }
         }
 
@@ -83,7 +83,7 @@ namespace Calc
         {
             get
             {
-                return o;
+                return operators;
             }
         }
 
@@ -91,7 +91,7 @@ namespace Calc
         {
             get
             {
-                return tf;
+                return functionsSubtree;
             }
         }
 
@@ -99,7 +99,7 @@ namespace Calc
         {
             get
             {
-                return tv;
+                return variablesSubtree;
             }
         }
 
@@ -107,7 +107,7 @@ namespace Calc
         {
             get
             {
-                return to;
+                return operatorsSubtree;
             }
         }
         #endregion

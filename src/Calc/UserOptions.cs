@@ -18,7 +18,7 @@ namespace Calc
 		/// XmlIgnore; renaming one changes the element name and older files lose that value.
 		/// </summary>
 		private Point location;
-		//size of builder
+		//size of main window
 		private Size size;
 		//size of results/expressions
 		private Size childSize;
@@ -126,15 +126,15 @@ namespace Calc
 
 			// XmlSerializer fills a fresh MyFont and assigns it here, so the style flags must be
 			// recombined into one FontStyle before building the Font.
-			set { MyFont temp = value;
-				  FontStyle temp1 = FontStyle.Regular;
-				  if( temp.Bold ) temp1 = (temp1 | FontStyle.Bold);
-				  if( temp.Italic ) temp1 = (temp1 | FontStyle.Italic );
-				  if( temp.Strikeout ) temp1 = (temp1 | FontStyle.Strikeout);
-				  if( temp.Underline ) temp1 = (temp1 | FontStyle.Underline);
+			set { MyFont font = value;
+				  FontStyle style = FontStyle.Regular;
+				  if( font.Bold ) style = (style | FontStyle.Bold);
+				  if( font.Italic ) style = (style | FontStyle.Italic );
+				  if( font.Strikeout ) style = (style | FontStyle.Strikeout);
+				  if( font.Underline ) style = (style | FontStyle.Underline);
 				  // A font name not installed on the machine is substituted by GDI+, so a loaded
 				  // font may not match the saved name.
-				  expressionsFont = new Font(temp.Name, temp.Size, temp1, temp.Unit, temp.GdiCharSet, temp.GdiVerticalFont );
+				  expressionsFont = new Font(font.Name, font.Size, style, font.Unit, font.GdiCharSet, font.GdiVerticalFont );
 				}
 		}
 
@@ -146,13 +146,13 @@ namespace Calc
 									 Bold=resultsFont.Bold, GdiCharSet=resultsFont.GdiCharSet, GdiVerticalFont=resultsFont.GdiVerticalFont,
 									 Italic=resultsFont.Italic, Strikeout=resultsFont.Strikeout, Underline=resultsFont.Underline }; }
 			
-			set { MyFont temp = value;
-				  FontStyle temp1 = FontStyle.Regular;
-				  if( temp.Bold ) temp1 = (temp1 | FontStyle.Bold);
-				  if( temp.Italic ) temp1 = (temp1 | FontStyle.Italic );
-				  if( temp.Strikeout ) temp1 = (temp1 | FontStyle.Strikeout);
-				  if( temp.Underline ) temp1 = (temp1 | FontStyle.Underline);
-				  resultsFont = new Font(temp.Name, temp.Size, temp1, temp.Unit, temp.GdiCharSet, temp.GdiVerticalFont );
+			set { MyFont font = value;
+				  FontStyle style = FontStyle.Regular;
+				  if( font.Bold ) style = (style | FontStyle.Bold);
+				  if( font.Italic ) style = (style | FontStyle.Italic );
+				  if( font.Strikeout ) style = (style | FontStyle.Strikeout);
+				  if( font.Underline ) style = (style | FontStyle.Underline);
+				  resultsFont = new Font(font.Name, font.Size, style, font.Unit, font.GdiCharSet, font.GdiVerticalFont );
 				}
 		}
 		#endregion
