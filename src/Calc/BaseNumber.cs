@@ -17,7 +17,7 @@ namespace Calc{
 
 		public override double ToDouble(){
 			// Skips the two-character prefix before converting the digits.
-			return (double) BaseConvert.BaseToDecimal(this.Value.Substring(2),this.Base, size);	
+			return (double) BaseConvert.BaseToDecimal(this.Value.Substring(RegexElements.PrefixLength),this.Base, size);	
 		}
 
 		public override Pelvavio.Mathematics.Fraction ToFraction(){

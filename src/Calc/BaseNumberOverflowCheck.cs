@@ -24,11 +24,11 @@ namespace Calc {
 					// Only OverflowException is caught; any other error from the conversion
 					// propagates to the caller of Execute.
 					if (t.Token is Hexadecimal)
-						Pelvavio.Mathematics.BaseConvert.BaseToDecimal(t.Value.Substring(2), 16, this.size);
+						Pelvavio.Mathematics.BaseConvert.BaseToDecimal(t.Value.Substring(RegexElements.PrefixLength), 16, this.size);
 					if (t.Token is Octal)
-						Pelvavio.Mathematics.BaseConvert.BaseToDecimal(t.Value.Substring(2), 8, this.size);
+						Pelvavio.Mathematics.BaseConvert.BaseToDecimal(t.Value.Substring(RegexElements.PrefixLength), 8, this.size);
 					if (t.Token is Binary)
-						Pelvavio.Mathematics.BaseConvert.BaseToDecimal(t.Value.Substring(2), 2, this.size);						
+						Pelvavio.Mathematics.BaseConvert.BaseToDecimal(t.Value.Substring(RegexElements.PrefixLength), 2, this.size);						
 				} catch(OverflowException) {
 					errors.Add(new CheckResult(Strings.Get("error.number.overflow"), t.Index, t.Length));
 				}

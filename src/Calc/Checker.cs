@@ -40,7 +40,7 @@ namespace Calc {
 			// being sound.
 			for (int i = 0; i < 4; i++) errors.AddRange(list[i].Check(tf));
 			if (errors.Count == 0)
-				for (int i = 4; i < 13; i++) errors.AddRange(list[i].Check(tf));
+				for (int i = 4; i < list.Length; i++) errors.AddRange(list[i].Check(tf));
 			// Errors come from several checks in turn, so sorting by Index makes them appear in
 			// text order.
 			errors.Sort(0, errors.Count, new SortCheckingErrors());

@@ -974,8 +974,8 @@ namespace Calc
 
 		private void expressions_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
 		{
-			// KeyValue 13 is Enter. Ctrl+Enter runs the calculation with every step shown.
-			if (e.Control && e.KeyValue == 13) 
+			// Ctrl+Enter runs the calculation with every step shown.
+			if (e.Control && e.KeyCode == Keys.Enter) 
 			{
 				Calculate(true);
 				e.Handled = true;
@@ -1084,12 +1084,12 @@ namespace Calc
 		#region Select Error
 		private void errors_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
 		{
-			// Enter jumps to the error in the text, and Escape (27) returns focus to the editor.
-			if (e.KeyValue == 13) 
+			// Enter jumps to the error in the text, and Escape returns focus to the editor.
+			if (e.KeyCode == Keys.Enter) 
 			{
 				SelectError();
 			}
-			else if (e.KeyValue == 27) 
+			else if (e.KeyCode == Keys.Escape) 
 			{
 				expressions.Focus();
 			}
@@ -1114,11 +1114,11 @@ namespace Calc
 		#region Select token
 		private void tokens_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
 		{
-			if (e.KeyValue == 13) 
+			if (e.KeyCode == Keys.Enter) 
 			{
 				SelectToken();
 			}
-			else if (e.KeyValue == 27) 
+			else if (e.KeyCode == Keys.Escape) 
 			{
 				expressions.Focus();
 			}

@@ -66,7 +66,7 @@ namespace Calc
 		{
 			// The mode flips and the event fires with null args before base handling. Handlers
 			// must not read the arguments. The mode starts as insert.
-			if (e.KeyValue == 45)//Key Insert
+			if (e.KeyCode == Keys.Insert)
 			{
 				insertMode = !insertMode;
 				OnInsertModeChanged(null);

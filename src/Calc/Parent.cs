@@ -213,8 +213,8 @@ namespace Calc
 			builder.Nodes[0].Nodes[2].Expand();
 			
 			builder.ImageList = BuilderImages.List;
-			builder.Nodes[0].ImageIndex = 2;
-			builder.Nodes[0].SelectedImageIndex = 2;
+			builder.Nodes[0].ImageIndex = (int)ImageListIcons.Root;
+			builder.Nodes[0].SelectedImageIndex = (int)ImageListIcons.Root;
 		}
 
 		private void InitializeTrayMenu()
@@ -1442,10 +1442,10 @@ namespace Calc
 				TreeNode itemDrag = (TreeNode) e.Item;
 				if( e.Button == MouseButtons.Left ) 
 				{ 
-					// Only variables (image 3) and functions (image 4) can be dragged; folders and
-					// the root stay put. The subtree travels with the node so DragOver can compare
-					// it against the target.
-					if( (itemDrag.ImageIndex == 3 || itemDrag.ImageIndex == 4) ) 
+					// Only variables (Leaf) and functions (UDF) can be dragged; folders and the root
+					// stay put. The subtree travels with the node so DragOver can compare it
+					// against the target.
+					if( (itemDrag.ImageIndex == (int)ImageListIcons.Leaf || itemDrag.ImageIndex == (int)ImageListIcons.UDF) ) 
 					{ 
 						Subtree subtree = GetSubtree(itemDrag);
 						object[]  dragParams = { e.Item, subtree };
@@ -1504,9 +1504,9 @@ namespace Calc
 			Subtree nodeOverSubtree = GetSubtree(nodeOver);
 
 			// A drop is accepted only inside the subtree the item came from. The target must not
-			// be a variable node (image 3) or a function node (image 4), and must not be the item's
-			// current parent, since dropping there would change nothing.
-			if(originalSubtree == nodeOverSubtree && nodeOver.ImageIndex != 3 && nodeOver.ImageIndex != 4 && toDrag.Parent != nodeOver )
+			// be a variable node (Leaf) or a function node (UDF), and must not be the item's current
+			// parent, since dropping there would change nothing.
+			if(originalSubtree == nodeOverSubtree && nodeOver.ImageIndex != (int)ImageListIcons.Leaf && nodeOver.ImageIndex != (int)ImageListIcons.UDF && toDrag.Parent != nodeOver )
 			{
 				e.Effect = DragDropEffects.Copy; 
 			}
@@ -1580,7 +1580,7 @@ namespace Calc
 		{
 			Subtree subtree = GetSubtree(node);
 			// Folder icon or Open Folder icon
-			if( node.ImageIndex == 1 || node.ImageIndex == 0 ) 
+			if( node.ImageIndex == (int)ImageListIcons.OpenFolder || node.ImageIndex == (int)ImageListIcons.ClosedFolder ) 
 			{
 				// Context menu for folders
 				contextMenu1.MenuItems.Clear();
@@ -1616,8 +1616,8 @@ namespace Calc
 			else 
 			{
 				// Context menu for functions and variables
-				if( (node.ImageIndex == 3 && subtree== Subtree.Variable) ||
-					(node.ImageIndex == 4 && subtree== Subtree.Function ) ) 
+				if( (node.ImageIndex == (int)ImageListIcons.Leaf && subtree== Subtree.Variable) ||
+					(node.ImageIndex == (int)ImageListIcons.UDF && subtree== Subtree.Function ) ) 
 				{ 
 					contextMenu1.MenuItems.Clear();
 					contextMenu1.MenuItems.Add( Strings.Get("builder.delete") );
@@ -1684,7 +1684,7 @@ namespace Calc
 			// The folder is created on disk under its default name first. Renaming in the label
 			// edit then goes through XmlFolder.Rename.
 			XmlFolder.Create( GetXmlPath(node.Parent), GetXmlFolder(node.Parent), attempt );
-			node.ImageIndex = 0;
+			node.ImageIndex = (int)ImageListIcons.ClosedFolder;
 			builder.SelectedNode = node;
 			builder.LabelEdit = true;
 			node.BeginEdit();
@@ -1923,7 +1923,7 @@ namespace Calc
 				return;
 			}
 
-			if( e.Node.ImageIndex == 3 ) 
+			if( e.Node.ImageIndex == (int)ImageListIcons.Leaf ) 
 			{ 
 				// Edit variable 
 				IDictionary variables = ToolBox.Instance.Variables;
@@ -1946,7 +1946,7 @@ namespace Calc
 					XmlItem.Rename( GetXmlPath(e.Node.Parent), e.Node.Text, e.Label );
 				}
 			} 
-			else if( e.Node.ImageIndex == 4 ) 
+			else if( e.Node.ImageIndex == (int)ImageListIcons.UDF ) 
 			{ 
 				// Edit function
 				Functions functions = ToolBox.Instance.Functions;
@@ -1994,8 +1994,8 @@ namespace Calc
 			// Expand of open folders and do not modify subtree root icons
 			if( e.Node.Parent != null ) 
 			{
-				e.Node.ImageIndex = 1;
-				e.Node.SelectedImageIndex = 1;
+				e.Node.ImageIndex = (int)ImageListIcons.OpenFolder;
+				e.Node.SelectedImageIndex = (int)ImageListIcons.OpenFolder;
 			}
 		}
 
@@ -2004,8 +2004,8 @@ namespace Calc
 			// Collapse of close folders and do not modify subtree root icons
 			if( e.Node.Parent != null ) 
 			{
-				e.Node.ImageIndex = 0;
-				e.Node.SelectedImageIndex = 0;
+				e.Node.ImageIndex = (int)ImageListIcons.ClosedFolder;
+				e.Node.SelectedImageIndex = (int)ImageListIcons.ClosedFolder;
 			} 
 		}
 
@@ -2024,7 +2024,7 @@ namespace Calc
 
 		private void builder_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
 		{
-			if( e.KeyValue == 27 || e.KeyValue == 9 ) // ESCaped or TAB pressed
+			if( e.KeyCode == Keys.Escape || e.KeyCode == Keys.Tab )
 			{ 
 				Child child = (Child) this.ActiveMdiChild;
 				child.SetExpressionsFocus();
@@ -2034,10 +2034,10 @@ namespace Calc
 		private void InsertToken()
 		{
 			TreeNode node = builder.SelectedNode;
-			int index = node == null ? 2 : node.ImageIndex;
+			int index = node == null ? (int)ImageListIcons.Root : node.ImageIndex;
 
 			// Nothing to insert for the root node, or with no node selected
-			if( index == 2 ) 
+			if( index == (int)ImageListIcons.Root ) 
 			{
 				return;
 			}
@@ -2045,7 +2045,7 @@ namespace Calc
 			Subtree originSubTree = GetSubtree(node);
 			
 			// Only variables and functions are inserted
-			if( index == 3 || index == 4 ) 
+			if( index == (int)ImageListIcons.Leaf || index == (int)ImageListIcons.UDF ) 
 			{
 				Child child = (Child) this.ActiveMdiChild;
 				child.InsertToken( builder.SelectedNode, originSubTree );

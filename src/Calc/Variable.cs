@@ -31,13 +31,13 @@ namespace Calc{
 		}
 
 		private bool IsHexadecimal(){
-			return this.variableValue.StartsWith("#h");
+			return this.variableValue.StartsWith(RegexElements.HexPrefix);
 		}
 		private bool IsOctal(){
-			return this.variableValue.StartsWith("#o");
+			return this.variableValue.StartsWith(RegexElements.OctPrefix);
 		}
 		private bool IsBinary(){
-			return this.variableValue.StartsWith("#b");
+			return this.variableValue.StartsWith(RegexElements.BinPrefix);
 		}
 		/// <summary>
 		/// A value counts as a fraction whenever the parse succeeds, so this check runs before the
@@ -71,13 +71,13 @@ namespace Calc{
 				return (double)Pelvavio.Mathematics.Fraction.Parse(this.variableValue);
 			}
 			if( this.IsHexadecimal() ){
-				return (double)BaseConvert.BaseToDecimal(this.variableValue.Substring(2), 16, size);
+				return (double)BaseConvert.BaseToDecimal(this.variableValue.Substring(RegexElements.PrefixLength), 16, size);
 			}
 			if( this.IsOctal() ){
-				return (double)BaseConvert.BaseToDecimal(this.variableValue.Substring(2), 8, size);
+				return (double)BaseConvert.BaseToDecimal(this.variableValue.Substring(RegexElements.PrefixLength), 8, size);
 			}
 			if( this.IsBinary() ){
-				return (double)BaseConvert.BaseToDecimal(this.variableValue.Substring(2), 2, size);
+				return (double)BaseConvert.BaseToDecimal(this.variableValue.Substring(RegexElements.PrefixLength), 2, size);
 			}
 			return Real.Parse(this.variableValue);
 		}
