@@ -764,8 +764,7 @@ namespace Calc
 				result = result + SingleResult(stack[stack.Count-1].ToString());
 			}
 
-			DateTime now = DateTime.Now;
-			string time = now.ToLongTimeString();
+			string time = DateTime.Now.ToLongTimeString();
 			if (parent.Options.History)
 			{
 				Trace.WriteLine(time + " : " + normalized.Replace(" ", ""));

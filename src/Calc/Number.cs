@@ -56,8 +56,7 @@ namespace Calc{
 		}
 
 		private Number Result(double result){
-			Real r = new Real(Real.ToString(result));
-			return r;
+			return new Real(Real.ToString(result));
 		}
 
 		/// <summary>

@@ -257,9 +257,7 @@ namespace Calc
 			// Posted when the key registered through HotkeyWin32API is pressed. It brings the
 			// window back even when it was hidden to the tray.
 			const int WM_HOTKEY = 0x0312;
-			int messageUsed = m.Msg;
-
-			switch( messageUsed ) 
+			switch( m.Msg ) 
 			{
 				case WM_HOTKEY:
 					Show();
@@ -1215,7 +1213,7 @@ namespace Calc
 		)
 		{
 			// Backup options
-			ICloneable formerOptions = (UserOptions) Options.Clone(); 
+			UserOptions formerOptions = (UserOptions) Options.Clone(); 
 
 			// The dialog edits the live Options object directly. This is why a clone is taken
 			// first and restored on cancel.
@@ -1227,18 +1225,18 @@ namespace Calc
 				// instead.
 				if( Options.ResultsBackColor == Color.Transparent ) 
 				{
-					Options.ResultsBackColor = ((UserOptions) formerOptions).ResultsBackColor;
+					Options.ResultsBackColor = formerOptions.ResultsBackColor;
 				}
 				if( Options.ExpressionsBackColor == Color.Transparent ) 
 				{
-					Options.ExpressionsBackColor = ((UserOptions) formerOptions).ExpressionsBackColor;
+					Options.ExpressionsBackColor = formerOptions.ExpressionsBackColor;
 				}
 				ApplyUserOptions();
 			} 
 			else 
 			{
 				// Cancel replaces the edited object with the untouched clone.
-				Options = (UserOptions) formerOptions;
+				Options = formerOptions;
 			}
 			form.Dispose();
 		}
@@ -1548,8 +1546,7 @@ namespace Calc
 			// Cutting at the first separator drops the root label, so "Root\Functions\Trig"
 			// becomes "\Functions\Trig". The node must be below the root, or IndexOf gives -1.
 			int prefixSize = folder.FullPath.IndexOf("\\", 0);
-			string path = folder.FullPath.Substring(prefixSize);
-			return path;
+			return folder.FullPath.Substring(prefixSize);
 		}
 
 		private string GetXmlPath(TreeNode folder) 
@@ -2122,8 +2119,6 @@ namespace Calc
 		}
 		private bool FontExists(string font)
 		{
-			bool exists = false;
-
 			foreach(object o in fontName.Items)
 		    {
 				if(font == (string)o)
@@ -2131,7 +2126,7 @@ namespace Calc
 					return(true);
 				}
 			}
-			return(exists);
+			return(false);
 		}
 	}
 }

@@ -69,7 +69,7 @@ namespace Calc
 						token.Position = gc [i].Index;
 						token.Value = gc [i].Value;
 						token.Length = token.Value.Length;
-                        token.Name = GetCategoryName(((TokenCategories)token.Category).ToString());
+                        token.Name = GetCategoryName(token.Category.ToString());
 						tokens.Add (token);
 						break;
 					}
@@ -83,9 +83,8 @@ namespace Calc
 			// Every enum field needs a TokenCategory attribute, or the cast result is null and
 			// reading Name throws.
 			FieldInfo f = type.GetField (category, BindingFlags.Static | BindingFlags.Public);
-			string result = ((TokenCategoryAttribute) Attribute.GetCustomAttribute (f,
+			return ((TokenCategoryAttribute) Attribute.GetCustomAttribute (f,
 				typeof (TokenCategoryAttribute))).Name;
-			return result;
 		}
 
 		#endregion
@@ -108,8 +107,7 @@ namespace Calc
 			Type type = typeof (RegexElements);
 			// Each enum name must have a public static field of the same name here, or fi is null.
 			FieldInfo fi = type.GetField (t.ToString (), BindingFlags.Static | BindingFlags.Public);
-			String result = fi.GetValue (null).ToString ();
-			return result;
+			return fi.GetValue (null).ToString ();
 		}
 
 		string GenerateRegex ()

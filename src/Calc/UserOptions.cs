@@ -239,10 +239,6 @@ namespace Calc
 			for (int i=0; i < coll.Count; i++)
 			{
 				list[i] = new MyPropertyDescriptor(coll[i], filter);
-				// s and s1 are read but never used.
-				string s = coll[i].DisplayName;
-				string s1 = ((MyPropertyDescriptor)list[i]).DisplayName;
-				
 			}
 		
 			return new PropertyDescriptorCollection(list);

@@ -91,7 +91,7 @@ namespace Calc
         {
             try
             {
-                String temp = node.Attributes["definition"].ToString();
+                node.Attributes["definition"].ToString();
                 return true;
             }
             catch
