@@ -10,7 +10,7 @@ using Pelvavio.Mathematics;
 namespace Calc
 {
 	/// <summary>
-	/// The jobs of the main window, through Parent and Child as the program joins them, on one
+	/// What the main window does, through Parent and Child as the program joins them, on one
 	/// Parent shown under the test display.
 	/// </summary>
 	[TestFixture]
