@@ -207,9 +207,9 @@ namespace Calc
 						// is deleted. openFile and fileName keep their old values.
 						if (file != null) 
 						{
-							string temp = file.Name;
+							string name = file.Name;
 							file.Close();
-							File.Delete(temp);
+							File.Delete(name);
 						}
 						MessageBox.Show(this, exc.Message, "Error", 
 							MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -857,15 +857,15 @@ namespace Calc
 				// trim start selection
 				start = expressions.SelectionStart;
 				int length = expressions.SelectionLength;
-				string temp = expressions.Text.Substring(start, length);
+				string selection = expressions.Text.Substring(start, length);
 
 				// The leading whitespace of the selection is counted and added to start, so token
 				// and error positions still point into the full text. For example, a selection "
 				// 2+3 " at index 10 returns "2+3" with start 12.
-				int pos = temp.Length - temp.TrimStart().Length;
+				int pos = selection.Length - selection.TrimStart().Length;
 				start += pos;
 
-				return temp.Trim();
+				return selection.Trim();
 			}
 		}
 		#endregion

@@ -274,10 +274,10 @@ namespace Calc
 			MatchCollection mc = re.Matches(def);
 			foreach(Match m in mc)
 			{
-				string a = m.Value.Substring(1);
+				string digits = m.Value.Substring(1);
 				// Can throw on a digit run too long for int, e.g. "@99999999999".
-				int b    = int.Parse(a);
-				if(b > num) num = b;
+				int argument = int.Parse(digits);
+				if(argument > num) num = argument;
 			}
             return num.ToString();
 		}

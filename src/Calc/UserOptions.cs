@@ -169,10 +169,10 @@ namespace Calc
 			{ 
 				// FromName never throws: an unknown name yields a colour with IsKnownColor false,
 				// which sends hex strings on to the parsing below.
-				Color temp = Color.FromName( value );
-				if( temp.IsKnownColor )
+				Color named = Color.FromName( value );
+				if( named.IsKnownColor )
 				{
-					expressionsBackColor = temp;
+					expressionsBackColor = named;
 					return;
 				}
 
@@ -196,10 +196,10 @@ namespace Calc
 			set 
 			{ 
 				// Same name-then-hex rule as XmlExpressionsBackColor; keep the two in step.
-				Color temp = Color.FromName( value );
-				if( temp.IsKnownColor )
+				Color named = Color.FromName( value );
+				if( named.IsKnownColor )
 				{
-					resultsBackColor = temp;
+					resultsBackColor = named;
 					return;
 				}
 
