@@ -15,7 +15,7 @@ namespace Calc
 	public class Child : Form
 	{
 		private Parent parent;
-		private StatusBarSemaphoreEnum statusBarSuccess = 0;
+		private StatusBarSemaphoreEnum statusBarSuccess = StatusBarSemaphoreEnum.Green;
 		private string statusBarPosition = null;
 		private string statusBarInsert = null;
 		private bool isDirty = false;

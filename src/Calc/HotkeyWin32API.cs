@@ -41,7 +41,7 @@ namespace Calc
         public static void SetHotKey(IntPtr h, Keys c, bool bCtrl, bool bShift, 
             bool bAlt, bool bWindows)
         {
-            KeyModifiers k = 0;
+            KeyModifiers k = KeyModifiers.None;
             if (bCtrl) k |= KeyModifiers.Control;
             if (bShift) k |= KeyModifiers.Shift;
             if (bAlt) k |= KeyModifiers.Alt;
