@@ -1044,7 +1044,8 @@ namespace Calc
 
 		/// <summary>
 		/// indexColumn and lengthColumn are the list columns that hold the character index and
-		/// length. The outline is drawn straight onto the control and is cleared by the next Refresh.
+		/// length. The outline is drawn straight onto the control and is cleared by the next
+		/// Refresh.
 		/// </summary>
 		private void RectangleExpression(ListView lv, int indexColumn, int lengthColumn)
 		{

@@ -1440,8 +1440,8 @@ namespace Calc
 				TreeNode itemDrag = (TreeNode) e.Item;
 				if( e.Button == MouseButtons.Left ) 
 				{ 
-					// Only variables (Leaf) and functions (UDF) can be dragged; folders and the root
-					// stay put. The subtree travels with the node so DragOver can compare it
+					// Only variables (Leaf) and functions (UDF) can be dragged; folders and the
+					// root stay put. The subtree travels with the node so DragOver can compare it
 					// against the target.
 					if( (itemDrag.ImageIndex == (int)ImageListIcons.Leaf || itemDrag.ImageIndex == (int)ImageListIcons.UDF) ) 
 					{ 
@@ -1502,8 +1502,8 @@ namespace Calc
 			Subtree nodeOverSubtree = GetSubtree(nodeOver);
 
 			// A drop is accepted only inside the subtree the item came from. The target must not
-			// be a variable node (Leaf) or a function node (UDF), and must not be the item's current
-			// parent, since dropping there would change nothing.
+			// be a variable node (Leaf) or a function node (UDF), and must not be the item's
+			// current parent, since dropping there would change nothing.
 			if(originalSubtree == nodeOverSubtree && nodeOver.ImageIndex != (int)ImageListIcons.Leaf && nodeOver.ImageIndex != (int)ImageListIcons.UDF && toDrag.Parent != nodeOver )
 			{
 				e.Effect = DragDropEffects.Copy; 
